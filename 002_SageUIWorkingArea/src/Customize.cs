@@ -1,0 +1,9 @@
+using System.Windows.Forms;
+
+namespace Sage.UI.WorkingArea
+{
+  public partial class Customize: Form
+  {
+
+  }
+}
