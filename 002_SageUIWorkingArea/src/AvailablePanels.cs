@@ -340,7 +340,7 @@ namespace Sage.UI.WorkingArea
                                 // Example: with FileName "dir\config.xml", key "WebGadget" and
                                 // thumbnail "web", the path becomes "dir\WebGadget\web.jpg", since
                                 // ".jpg" is added when there is no extension.
-                                thumbnail = Path.Combine(Path.GetDirectoryName(this._FileName), ide.Current.Key + "\\" + thumbnail);
+                                thumbnail = Path.Combine(Path.GetDirectoryName(this._FileName), ide.Current.Key, thumbnail);
                                 if (Path.GetExtension(thumbnail) == "")
                                     thumbnail += ".jpg";
                             }

@@ -117,7 +117,7 @@ namespace Sage.UI.WorkingArea
             XslCompiledTransform transform = new XslCompiledTransform();
 
             string transformFile = Path.Combine(
-                panel.Gadget.Shell.Context.PathInfo.CommonWorkingAreaFilesPath, _Name + @"\" + _Name + ".xsl");
+                panel.Gadget.Shell.Context.PathInfo.CommonWorkingAreaFilesPath, _Name, _Name + ".xsl");
 
             StringWriter strWriter = new StringWriter();
             string doc = "";
@@ -264,13 +264,13 @@ namespace Sage.UI.WorkingArea
             string appPrefix = _Shell.Context.ApplicationInfo.ApplicationPrefix();
 
             string commonWorkingAreaFilesPath = _Shell.Context.PathInfo.BaseWorkingAreaFilesPath;
-            string fileName = Path.Combine(commonWorkingAreaFilesPath, _Name + @"\" + appPrefix + "." + _Name + ".xml");
+            string fileName = Path.Combine(commonWorkingAreaFilesPath, _Name, appPrefix + "." + _Name + ".xml");
             if (!File.Exists(fileName))
             {
                 appPrefix = _Shell.Context.ApplicationInfo.ApplicationPrefix("");
 
                 string baseWorkingAreaFilesPath = _Shell.Context.PathInfo.BaseWorkingAreaFilesPath;
-                fileName = Path.Combine(baseWorkingAreaFilesPath, _Name + @"\" + appPrefix + "." + _Name + ".xml");
+                fileName = Path.Combine(baseWorkingAreaFilesPath, _Name, appPrefix + "." + _Name + ".xml");
             }
             if (File.Exists(fileName))
             {

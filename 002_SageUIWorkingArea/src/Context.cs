@@ -50,7 +50,7 @@ namespace Sage.UI.WorkingArea
       {
         // With the default empty DatabaseFilesPath this yields the relative path UI\WorkingArea,
         // which file APIs resolve against the current directory.
-        return Path.Combine(DatabaseFilesPath, @"UI\WorkingArea");
+        return Path.Combine(DatabaseFilesPath, "UI", "WorkingArea");
       }
     }
 

@@ -314,7 +314,7 @@ namespace Sage.UI.WorkingArea
                                 // gadget, next to the configuration file, with .jpg added when no
                                 // extension is given. For example, cfg\a.xml with gadget G and
                                 // Thumbnail "pic" gives cfg\G\pic.jpg.
-                                imageFile = Path.Combine(Path.GetDirectoryName(m) ,  g + "\\" + xmlOrg.Attributes["Thumbnail"].Value);
+                                imageFile = Path.Combine(Path.GetDirectoryName(m) ,  g, xmlOrg.Attributes["Thumbnail"].Value);
                                 if (Path.GetExtension(imageFile) == "") imageFile = imageFile + ".jpg";
                             }
 

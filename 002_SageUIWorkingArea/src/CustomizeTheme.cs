@@ -544,7 +544,7 @@ namespace Sage.UI.WorkingArea
                     {
                         //the value is a relative path from gadget path base
                         zebraBarImage = Path.Combine(Path.GetDirectoryName(_FileName),
-                            itemTypeForm.SelectedPanelGadget + "\\" + panelTemplate.AdditionalConfiguration.SelectSingleNode("General").Attributes["Thumbnail"].Value);
+                            itemTypeForm.SelectedPanelGadget, panelTemplate.AdditionalConfiguration.SelectSingleNode("General").Attributes["Thumbnail"].Value);
                         if (Path.GetExtension(zebraBarImage) == "")
                             zebraBarImage += ".jpg";
                     }

@@ -432,7 +432,7 @@ namespace Sage.UI.WorkingArea
                         {
                             _XmlData = true;
 
-                            string sFileData = Path.Combine(_Shell.Context.PathInfo.BaseWorkingAreaFilesPath, _Name + @"\" + sFileSettings.Replace("settings", "data") + ".xml");
+                            string sFileData = Path.Combine(_Shell.Context.PathInfo.BaseWorkingAreaFilesPath, _Name, sFileSettings.Replace("settings", "data") + ".xml");
                             BuildXMLDataFile(sFileData, sFileSettings, sViewData);
                         }
 
@@ -471,7 +471,7 @@ namespace Sage.UI.WorkingArea
 
                 // Templates are read from CommonWorkingAreaFilesPath in the gadget's folder; a
                 // missing template file throws and leads to the general error page.
-                TextReader fileTemplate = new StreamReader(Path.Combine(_Shell.Context.PathInfo.CommonWorkingAreaFilesPath, _Name + @"\" + templateFileName));
+                TextReader fileTemplate = new StreamReader(Path.Combine(_Shell.Context.PathInfo.CommonWorkingAreaFilesPath, _Name, templateFileName));
                 string sLine = "";
 
 
@@ -1599,8 +1599,8 @@ namespace Sage.UI.WorkingArea
            
 
             XmlNode DocXml = DocTemp.SelectSingleNode("timeline");
-            DocXml.Attributes["swf_file"].Value = Path.Combine(_Shell.Context.PathInfo.CommonWorkingAreaFilesPath, _Name + @"\" + "amxy.swf");
-            DocXml.Attributes["settings_file"].Value = Path.Combine(_Shell.Context.PathInfo.CommonWorkingAreaFilesPath, _Name + @"\" + "scattertimelinesettings.xml");
+            DocXml.Attributes["swf_file"].Value = Path.Combine(_Shell.Context.PathInfo.CommonWorkingAreaFilesPath, _Name, "amxy.swf");
+            DocXml.Attributes["settings_file"].Value = Path.Combine(_Shell.Context.PathInfo.CommonWorkingAreaFilesPath, _Name, "scattertimelinesettings.xml");
             // For a browser 800 pixels wide the slider width is 650.
             DocXml.Attributes["slider_width"].Value = (_Panel.BrowserWidth() - 150).ToString();
 
@@ -2260,16 +2260,16 @@ namespace Sage.UI.WorkingArea
         override public void LoadPanelTemplatesConfiguration()
         {
             string applicationPrefix = _Shell.Context.ApplicationInfo.ApplicationPrefix();
-            string panelTemplatesFile = Path.Combine(_Shell.Context.PathInfo.BaseWorkingAreaFilesPath, _Name + @"\" + applicationPrefix + "." + _Name + ".xml");
+            string panelTemplatesFile = Path.Combine(_Shell.Context.PathInfo.BaseWorkingAreaFilesPath, _Name, applicationPrefix + "." + _Name + ".xml");
             if (!File.Exists(panelTemplatesFile))
             {
                 applicationPrefix = _Shell.Context.ApplicationInfo.ApplicationPrefix("");
-                panelTemplatesFile = Path.Combine(_Shell.Context.PathInfo.BaseWorkingAreaFilesPath, _Name + @"\" + applicationPrefix + "." + _Name + ".xml");
+                panelTemplatesFile = Path.Combine(_Shell.Context.PathInfo.BaseWorkingAreaFilesPath, _Name, applicationPrefix + "." + _Name + ".xml");
             }
             if (!File.Exists(panelTemplatesFile))
             {
                 applicationPrefix = _Shell.Context.ApplicationInfo.ApplicationPrefix("");
-                panelTemplatesFile = Path.Combine(_Shell.Context.PathInfo.BaseWorkingAreaFilesPath, _Name + @"\" + applicationPrefix + "." + _Name + "." + _Shell.Context.CompanyInfo.Code + ".xml");
+                panelTemplatesFile = Path.Combine(_Shell.Context.PathInfo.BaseWorkingAreaFilesPath, _Name, applicationPrefix + "." + _Name + "." + _Shell.Context.CompanyInfo.Code + ".xml");
             }
            
 

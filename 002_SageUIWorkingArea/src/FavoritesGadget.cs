@@ -47,7 +47,7 @@ namespace Sage.UI.WorkingArea
             // example, prefix X and name FavoritesGadget give
             // ...\FavoritesGadget\X.FavoritesGadget.xml.
             string configurationFilePath = Path.Combine(baseConfigurationFilesPath,
-                                    _Name + @"\" + applicationPrefix + "." + _Name + ".xml");
+                                    _Name, applicationPrefix + "." + _Name + ".xml");
 
             // If the prefixed file is absent, retry with the prefix ApplicationPrefix returns for
             // an empty argument; the base folder is the same in both attempts.
@@ -56,7 +56,7 @@ namespace Sage.UI.WorkingArea
                 applicationPrefix = _Shell.Context.ApplicationInfo.ApplicationPrefix("");
                 baseConfigurationFilesPath = _Shell.Context.PathInfo.BaseWorkingAreaFilesPath;
                 configurationFilePath = Path.Combine(baseConfigurationFilesPath,
-                        _Name + @"\" + applicationPrefix + "." + _Name + ".xml");
+                        _Name, applicationPrefix + "." + _Name + ".xml");
             }
 
             // When neither file exists, no templates are added. The signature is checked before

@@ -1,5 +1,6 @@
 /*
- * Frame contract: a client area that hosts panel content, a name, and a refresh flag.
+ * Frame contract: a client area that hosts panel content, a name, a refresh flag, and the option
+ * menu and refresh events.
  */
 namespace Sage.UI.WorkingArea
 {
@@ -8,5 +9,7 @@ namespace Sage.UI.WorkingArea
         System.Windows.Forms.Panel Client { get; }
         string Name { get; set; }
         bool SupportsRefresh { get; set; }
+        event PanelFrame.OnExecutionOptionMenu ExecuteOptionMenu;
+        event PanelFrame.OnRefreshCachedData RefreshCachedData;
     }
 }

@@ -118,7 +118,7 @@ namespace Sage.UI.WorkingArea
 
                 XsltArgumentList xslArgs = null;
 
-                xslTransform.Load(GenerateXmlTransformation(xml, Path.Combine(this._Shell.Context.PathInfo.CommonWorkingAreaFilesPath, this._Name + "\\" + Shell.Context.ApplicationInfo.FeedFile)));
+                xslTransform.Load(GenerateXmlTransformation(xml, Path.Combine(this._Shell.Context.PathInfo.CommonWorkingAreaFilesPath, this._Name, Shell.Context.ApplicationInfo.FeedFile)));
                 xslTransform.Transform((IXPathNavigable)xml, xslArgs, xslt);
 
                 data.Close();
@@ -333,21 +333,21 @@ namespace Sage.UI.WorkingArea
             string applicationPrefix = _Shell.Context.ApplicationInfo.ApplicationPrefix();
             string pathFiles = _Shell.Context.PathInfo.BaseWorkingAreaFilesPath;
             String configurationFile = System.IO.Path.Combine(pathFiles,
-                                    _Name + "\\" + applicationPrefix + "." + _Name + ".xml");
+                                    _Name, applicationPrefix + "." + _Name + ".xml");
 
             if (!System.IO.File.Exists(configurationFile))
             {
                 applicationPrefix = _Shell.Context.ApplicationInfo.ApplicationPrefix("");
                 pathFiles = _Shell.Context.PathInfo.BaseWorkingAreaFilesPath;
                 configurationFile = System.IO.Path.Combine(pathFiles,
-                                     _Name + "\\" + applicationPrefix + "." + _Name + ".xml");
+                                     _Name, applicationPrefix + "." + _Name + ".xml");
             }
             if (!System.IO.File.Exists(configurationFile))
             {
                 applicationPrefix = _Shell.Context.ApplicationInfo.ApplicationPrefix("");
                 pathFiles = _Shell.Context.PathInfo.BaseWorkingAreaFilesPath;
                 configurationFile = System.IO.Path.Combine(pathFiles,
-                                     _Name + "\\" + applicationPrefix + "." + _Name + "." 
+                                     _Name, applicationPrefix + "." + _Name + "." 
                                      + _Shell.Context.CompanyInfo.Code + ".xml");
             }
 
@@ -413,21 +413,21 @@ namespace Sage.UI.WorkingArea
             String applicationPrefix = _Shell.Context.ApplicationInfo.ApplicationPrefix();
             String pathFiles = _Shell.Context.PathInfo.BaseWorkingAreaFilesPath;
             String configurationFile = System.IO.Path.Combine(pathFiles,
-                                    _Name + "\\" + applicationPrefix + "." + _Name + ".xml");
+                                    _Name, applicationPrefix + "." + _Name + ".xml");
 
             if (!System.IO.File.Exists(configurationFile))
             {
                 applicationPrefix = _Shell.Context.ApplicationInfo.ApplicationPrefix("");
                 pathFiles = _Shell.Context.PathInfo.BaseWorkingAreaFilesPath;
                 configurationFile = System.IO.Path.Combine(pathFiles,
-                                     _Name + "\\" + applicationPrefix + "." + _Name + ".xml");
+                                     _Name, applicationPrefix + "." + _Name + ".xml");
             }
             if (!System.IO.File.Exists(configurationFile))
             {
                 applicationPrefix = _Shell.Context.ApplicationInfo.ApplicationPrefix("");
                 pathFiles = _Shell.Context.PathInfo.BaseWorkingAreaFilesPath;
                 configurationFile = System.IO.Path.Combine(pathFiles,
-                                     _Name + "\\" + applicationPrefix + "." + _Name + "."
+                                     _Name, applicationPrefix + "." + _Name + "."
                                      + _Shell.Context.CompanyInfo.Code + ".xml");
             }
 

@@ -18,7 +18,7 @@ using System.Drawing.Drawing2D;
 using System.Threading;
 using System.Reflection;
 
-using WorkingAreaShell;
+using static Sage.UI.WorkingArea.WorkingAreaShell;
 
 namespace Sage.UI.WorkingArea
 {

@@ -19,7 +19,7 @@ namespace Sage.UI.WorkingArea
     /// Relative segment appended to each root: a base root of C:\App gives a base working-area path
     /// of C:\App\UI\WorkingArea.
     /// </summary>
-    internal const string WorkingAreaFilesPath = @"UI\WorkingArea";
+    internal static readonly string WorkingAreaFilesPath = Path.Combine("UI", "WorkingArea");
 
     internal PathInfo()
     {

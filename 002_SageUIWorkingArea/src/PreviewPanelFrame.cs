@@ -38,6 +38,9 @@ namespace Sage.UI.WorkingArea
 		{
 			get{return ClientArea;}
 		}
+
+		public event PanelFrame.OnExecutionOptionMenu ExecuteOptionMenu;
+		public event PanelFrame.OnRefreshCachedData RefreshCachedData;
 		#endregion
 
 		public PreviewPanelFrame()

@@ -56,7 +56,7 @@ namespace Sage.UI.WorkingArea
 
             // With base folder B, name ProcessFlowGadget and prefix P, the path is
             // B\ProcessFlowGadget\P.ProcessFlowGadget.xml.
-            FileName = Path.Combine(FilesPath, _Name + @"\" + Prefix + "." + _Name + ".xml");
+            FileName = Path.Combine(FilesPath, _Name, Prefix + "." + _Name + ".xml");
 
             if (!File.Exists(FileName))
             {
@@ -65,7 +65,7 @@ namespace Sage.UI.WorkingArea
                 // error is raised.
                 Prefix = _Shell.Context.ApplicationInfo.ApplicationPrefix("");
                 FilesPath = _Shell.Context.PathInfo.BaseWorkingAreaFilesPath;
-                FileName = Path.Combine(FilesPath, _Name + @"\" + Prefix + "." + _Name + ".xml");
+                FileName = Path.Combine(FilesPath, _Name, Prefix + "." + _Name + ".xml");
             }
 
             // The signature is checked with the same prefix that found the file, before the XML is

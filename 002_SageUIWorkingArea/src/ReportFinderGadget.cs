@@ -188,12 +188,12 @@ namespace Sage.UI.WorkingArea
         public override void LoadPanelTemplatesConfiguration()
         {
             string prefix = _Shell.Context.ApplicationInfo.ApplicationPrefix();
-            string fullFilePath = Path.Combine(_Shell.Context.PathInfo.BaseWorkingAreaFilesPath, _Name + "\\" + prefix + "." + _Name + ".xml");
+            string fullFilePath = Path.Combine(_Shell.Context.PathInfo.BaseWorkingAreaFilesPath, _Name, prefix + "." + _Name + ".xml");
 
             if (!File.Exists(fullFilePath))
             {
                 prefix = _Shell.Context.ApplicationInfo.ApplicationPrefix("");
-                fullFilePath = Path.Combine(_Shell.Context.PathInfo.BaseWorkingAreaFilesPath, _Name + "\\" + prefix + "." + _Name + ".xml");
+                fullFilePath = Path.Combine(_Shell.Context.PathInfo.BaseWorkingAreaFilesPath, _Name, prefix + "." + _Name + ".xml");
             }
 
             // Unlike WebGadget, there is no company-code candidate and no built-in template when

@@ -205,13 +205,13 @@ namespace Sage.UI.WorkingArea
             // First candidate is <base>\<name>\<prefix>.<name>.xml, using the prefix from
             // ApplicationPrefix(); for example, name WebGadget and prefix P give
             // WebGadget\P.WebGadget.xml.
-            string fullFilePath = Path.Combine(_Shell.Context.PathInfo.BaseWorkingAreaFilesPath, _Name + "\\" + prefix + "." + _Name + ".xml");
+            string fullFilePath = Path.Combine(_Shell.Context.PathInfo.BaseWorkingAreaFilesPath, _Name, prefix + "." + _Name + ".xml");
 
             if (!File.Exists(fullFilePath))
             {
                 // The second candidate uses ApplicationPrefix("") with the same file pattern.
                 prefix = _Shell.Context.ApplicationInfo.ApplicationPrefix("");
-                fullFilePath = Path.Combine(_Shell.Context.PathInfo.BaseWorkingAreaFilesPath, _Name + "\\" + prefix + "." + _Name + ".xml");
+                fullFilePath = Path.Combine(_Shell.Context.PathInfo.BaseWorkingAreaFilesPath, _Name, prefix + "." + _Name + ".xml");
             }
 
             if (!File.Exists(fullFilePath))
@@ -219,7 +219,7 @@ namespace Sage.UI.WorkingArea
                 prefix = _Shell.Context.ApplicationInfo.ApplicationPrefix("");
                 // The third candidate keeps the ApplicationPrefix("") prefix and adds the company
                 // code before .xml.
-                fullFilePath = Path.Combine(_Shell.Context.PathInfo.BaseWorkingAreaFilesPath, _Name + "\\" + prefix + "." + _Name + "." + _Shell.Context.CompanyInfo.Code + ".xml");
+                fullFilePath = Path.Combine(_Shell.Context.PathInfo.BaseWorkingAreaFilesPath, _Name, prefix + "." + _Name + "." + _Shell.Context.CompanyInfo.Code + ".xml");
             }
 
             if (File.Exists(fullFilePath))

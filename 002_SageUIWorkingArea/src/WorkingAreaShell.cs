@@ -8,7 +8,6 @@ using System.IO;
 using System.Drawing;
 using System.Drawing.Printing;
 
-using BH.Utils;
 
 namespace Sage.UI.WorkingArea
 {
@@ -27,7 +26,7 @@ namespace Sage.UI.WorkingArea
         #region Constants
 
         internal const string WorkingAreaVersion = "1.0";
-        private static string _CommonWorkingAreaFilesPath = @"UI\WorkingArea 1.0";
+        private static string _CommonWorkingAreaFilesPath = Path.Combine("UI", "WorkingArea 1.0");
 
         internal static string CommonWorkingAreaFilesPath
         {
@@ -267,7 +266,7 @@ namespace Sage.UI.WorkingArea
                 string sLine;
                 while ((sLine = sr.ReadLine()) != null)
                 {
-                    sLine = sLine.Replace(@"@Path\", _Context.PathInfo.CommonWorkingAreaFilesPath + "\\");
+                    sLine = sLine.Replace(@"@Path\", _Context.PathInfo.CommonWorkingAreaFilesPath + Path.DirectorySeparatorChar);
                     sLine = sLine.Replace("@Licensee", sLicensee);
                     sLine = sLine.Replace("@ContractInfo", sContractInfo);
                     sLine = sLine.Replace("@RefreshDisabled", _DisabledCommands.Contains("WorkingArea.Refresh") ? " disabled" : "");
