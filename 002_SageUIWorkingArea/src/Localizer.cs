@@ -44,8 +44,12 @@ namespace Sage.UI.WorkingArea
             return args.Length > 0 ? string.Format(text, args) : text;
         }
 
+        /// <summary>
+        /// Forgets the language too, so that the next shell's Run loads the texts again.
+        /// </summary>
         public void Dispose()
         {
+            _LanguageCode = "";
             _Texts.Clear();
         }
     }

@@ -1,0 +1,86 @@
+/*
+ * Test helper: a host window as the host stand-in joins it, on a copy of the shipped working-area
+ * files, so that tests may change and write the configuration.
+ */
+using System;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Sage.UI.WorkingArea;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace SageUIWorkingArea.Tests
+{
+    internal class TestArea : IDisposable
+    {
+        public readonly string Folder = Path.Combine(Path.GetTempPath(), "wa-" + Guid.NewGuid().ToString("N"));
+        public readonly Form Window = new Form();
+        public readonly ShellContainer Container = new ShellContainer();
+
+        public TestArea()
+        {
+            string shipped = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "..", "002_SageUIWorkingArea", "WorkingArea"));
+            Copy(shipped, Path.Combine(Folder, "files"));
+            File.WriteAllText(Path.Combine(Folder, "Host.settings.xml"),
+                File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Host.settings.xml"))
+                    .Replace("../../../../../002_SageUIWorkingArea/WorkingArea", "files"));
+        }
+
+        public string WorkingAreaFile(string name)
+        {
+            return Path.Combine(Folder, "files", "UI", "WorkingArea", name);
+        }
+
+        public WorkingAreaShell Shell
+        {
+            get { return (WorkingAreaShell)Container.Shell; }
+        }
+
+        /// <summary>
+        /// Joins the container as the host does, shows the window and runs the theme.
+        /// </summary>
+        public void Run(string theme)
+        {
+            Host.Program.Join(Container, Path.Combine(Folder, "Host.settings.xml"));
+            Container.Dock = DockStyle.Fill;
+            Window.Size = new System.Drawing.Size(1000, 700);
+            Window.Controls.Add(Container);
+            Window.Show();
+            Container.Shell.Run(theme, false);
+            Pump(200);
+        }
+
+        public static void Pump(int milliseconds)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+            do
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            } while (DateTime.Now < end);
+        }
+
+        public static object Field(object owner, string name)
+        {
+            return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        private static void Copy(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (string file in Directory.GetFiles(from))
+                File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
+            foreach (string folder in Directory.GetDirectories(from))
+                Copy(folder, Path.Combine(to, Path.GetFileName(folder)));
+        }
+
+        public void Dispose()
+        {
+            Window.Dispose();
+            try { Directory.Delete(Folder, true); } catch (IOException) { }
+        }
+    }
+}
