@@ -495,8 +495,9 @@ namespace Sage.UI.WorkingArea
             _NewsException = null;
             _NewsException = new NewsGadgetException(WorkingAreaShell.Localization.GetResourceString(WorkingAreaShell.LocalizationResourceIds.ErrorNoExistURL)
                 + _Panel.Rss + " Status Code: " + statusCode.ToString());
+            _NewsException.Data.Add(WorkingAreaShell.RecoverableExceptionId, true);
             string webSite = _Shell.Context.ApplicationInfo.DefaultSite;
-            _Panel.LoadNews(webSite);
+            _Panel.LoadSite(webSite);
         }
     }
 }

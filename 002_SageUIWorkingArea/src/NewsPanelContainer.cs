@@ -43,7 +43,7 @@ namespace Sage.UI.WorkingArea
         /// </summary>
         private void InitializeComponent()
         {
-            this.NewsBrowser = new System.Windows.Forms.WebBrowser();
+            this.NewsBrowser = new WebBrowserExtended();
             this.SuspendLayout();
             // 
             // NewsBrowser
@@ -60,6 +60,7 @@ namespace Sage.UI.WorkingArea
             this.NewsBrowser.WebBrowserShortcutsEnabled = false;
             this.NewsBrowser.Navigating += new System.Windows.Forms.WebBrowserNavigatingEventHandler(this.FeedBrowser_Navigating);
             this.NewsBrowser.DocumentCompleted += new System.Windows.Forms.WebBrowserDocumentCompletedEventHandler(this.FeedBrowser_DocumentCompleted);
+            this.NewsBrowser.NavigateError += new WebBrowserNavigateErrorEventHandler(this.WebBrowser_NavigateError);
             // 
             // NewsPanelContainer
             // 
@@ -76,7 +77,7 @@ namespace Sage.UI.WorkingArea
         #endregion
 
         private IContainer components = null;
-        private WebBrowser NewsBrowser;
+        private WebBrowserExtended NewsBrowser;
 
         public event OnLoadingCompleted LoadingCompleted;
         public event OnNavigateError NavigateError;

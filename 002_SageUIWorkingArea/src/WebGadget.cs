@@ -70,6 +70,7 @@ namespace Sage.UI.WorkingArea
                 // The localized message is followed directly by the site URL with no separator,
                 // and the caught exception becomes the inner exception.
                 _WebException  = new WebGadgetException(WorkingAreaShell.Localization.GetResourceString(WorkingAreaShell.LocalizationResourceIds.ErrorNoExistURL, new string[0]) + _Panel.SiteUrl, ex);
+                _WebException.Data.Add(WorkingAreaShell.RecoverableExceptionId, true);
             }
         }
 
@@ -127,6 +128,7 @@ namespace Sage.UI.WorkingArea
             // Example: status "404" gives the localized text, then the failed URL, then " Status
             // Code: 404".
             _WebException = new WebGadgetException(WorkingAreaShell.Localization.GetResourceString(WorkingAreaShell.LocalizationResourceIds.ErrorNoExistURL, new string[0]) + _Panel.SiteUrl + " Status Code: " + statusCode);
+            _WebException.Data.Add(WorkingAreaShell.RecoverableExceptionId, true);
 
             // The fallback site is loaded on the calling thread, without starting a new load
             // thread.

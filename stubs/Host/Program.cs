@@ -47,6 +47,7 @@ namespace Host
             context.ApplicationInfo.Code = application.GetAttribute("Code");
             context.ApplicationInfo.Name = application.GetAttribute("Name");
             context.ApplicationInfo.LanguageCode = application.GetAttribute("LanguageCode");
+            context.ApplicationInfo.DefaultSite = application.GetAttribute("DefaultSite");
 
             XmlElement company = (XmlElement)root.SelectSingleNode("Company");
             context.CompanyInfo.Code = company.GetAttribute("Code");

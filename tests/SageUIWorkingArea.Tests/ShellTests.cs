@@ -14,6 +14,21 @@ namespace SageUIWorkingArea.Tests
             return errors.GetError((Control)TestArea.Field(area.Container, "ErrorLabel"));
         }
 
+        /// <summary>
+        /// Writes the page configuration with the given panels, each "name|gadget|template".
+        /// </summary>
+        internal static void WritePage(TestArea area, params string[] panels)
+        {
+            string xml = "<WorkingAreaShell><WorkingAreas><WorkingArea NavigationBarId=\"Default\"><Pages><Page Id=\"Default\" Name=\"Default\">";
+            foreach (string panel in panels)
+            {
+                string[] parts = panel.Split('|');
+                xml += "<Panel><General Name=\"" + parts[0] + "\" Gadget=\"" + parts[1] + "\" PanelTemplate=\"" + parts[2] + "\" />"
+                     + "<Accesses><AllowedGroups><Group Name=\"Everyone\" /></AllowedGroups></Accesses></Panel>";
+            }
+            File.WriteAllText(area.WorkingAreaFile("ERP.WorkingAreaShell.xml"), xml + "</Page></Pages></WorkingArea></WorkingAreas></WorkingAreaShell>");
+        }
+
         [Fact]
         public void StartLaysOutThePagePanelsInTwoColumns()
         {
@@ -45,13 +60,7 @@ namespace SageUIWorkingArea.Tests
                 int start = card.IndexOf("<PanelTemplate "), end = card.IndexOf("</PanelTemplates>");
                 string wide = card.Substring(start, end - start).Replace("Id=\"CompanyCard\"", "Id=\"Wide\"").Replace("Width=\"1\"", "Width=\"3\"");
                 File.WriteAllText(company, card.Insert(end, wide));
-                string page = area.WorkingAreaFile("ERP.WorkingAreaShell.xml");
-                string xml = File.ReadAllText(page);
-                int panel = xml.IndexOf("<Panel>"), favoritesPanel = xml.IndexOf("<Panel>", panel + 1);
-                string companyPanel = xml.Substring(panel, favoritesPanel - panel);
-                xml = xml.Remove(panel, favoritesPanel - panel);
-                xml = xml.Insert(xml.IndexOf("</Page>"), companyPanel + companyPanel.Replace("\"Empresa\"", "\"Largo\"").Replace("\"CompanyCard\"", "\"Wide\""));
-                File.WriteAllText(page, xml);
+                WritePage(area, "Favoritos|FavoritesGadget|Favorites", "Empresa|CompanyInfoGadget|CompanyCard", "Largo|CompanyInfoGadget|Wide");
 
                 area.Run("Default");
 

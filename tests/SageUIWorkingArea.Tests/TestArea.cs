@@ -3,6 +3,7 @@
  * files, so that tests may change and write the configuration.
  */
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Threading;
@@ -17,8 +18,9 @@ namespace SageUIWorkingArea.Tests
     internal class TestArea : IDisposable
     {
         public readonly string Folder = Path.Combine(Path.GetTempPath(), "wa-" + Guid.NewGuid().ToString("N"));
-        public readonly Form Window = new Form();
-        public readonly ShellContainer Container = new ShellContainer();
+        public Form Window;
+        public ShellContainer Container;
+        private readonly StringWriter _HostOutput = new StringWriter();
 
         public TestArea()
         {
@@ -40,17 +42,51 @@ namespace SageUIWorkingArea.Tests
         }
 
         /// <summary>
-        /// Joins the container as the host does, shows the window and runs the theme.
+        /// What the host stand-in wrote of the Execute calls it received.
+        /// </summary>
+        public string HostOutput
+        {
+            get { lock (_HostOutput) return _HostOutput.ToString(); }
+        }
+
+        public static string Executed(string caption, string commandId, string commandData)
+        {
+            return "Execute: caption=\"" + caption + "\" commandId=\"" + commandId + "\" commandData=\"" + commandData + "\"";
+        }
+
+        /// <summary>
+        /// Joins a new container as the host does, shows it in a new window and runs the theme.
         /// </summary>
         public void Run(string theme)
         {
+            if (Window != null) Window.Dispose();
+            Window = new Form();
+            Container = new ShellContainer();
             Host.Program.Join(Container, Path.Combine(Folder, "Host.settings.xml"));
+            Console.SetOut(TextWriter.Synchronized(_HostOutput));
             Container.Dock = DockStyle.Fill;
             Window.Size = new System.Drawing.Size(1000, 700);
             Window.Controls.Add(Container);
             Window.Show();
             Container.Shell.Run(theme, false);
             Pump(200);
+        }
+
+        /// <summary>
+        /// Pumps the window's messages until the condition holds, ten seconds at most.
+        /// </summary>
+        public static bool WaitFor(Func<bool> condition)
+        {
+            DateTime end = DateTime.Now.AddSeconds(10);
+            while (!condition() && DateTime.Now < end)
+                Pump(20);
+            return condition();
+        }
+
+        public void Edit(string file, string from, string to)
+        {
+            string path = WorkingAreaFile(file);
+            File.WriteAllText(path, File.ReadAllText(path).Replace(from, to));
         }
 
         public static void Pump(int milliseconds)
@@ -79,7 +115,7 @@ namespace SageUIWorkingArea.Tests
 
         public void Dispose()
         {
-            Window.Dispose();
+            if (Window != null) Window.Dispose();
             try { Directory.Delete(Folder, true); } catch (IOException) { }
         }
     }
