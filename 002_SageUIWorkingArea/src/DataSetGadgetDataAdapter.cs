@@ -240,7 +240,7 @@ namespace Sage.UI.WorkingArea
                     String[] data = expression.Split(charArray);
 
                     // Create assembly and object instance
-                    String dll = ".\\" + data[0] + ".dll";
+                    String dll = Path.Combine(".", data[0] + ".dll");
                     String module = data[1] + "." + data[2];
                     String command = data[3];
                     Assembly asm = Assembly.LoadFrom(dll);

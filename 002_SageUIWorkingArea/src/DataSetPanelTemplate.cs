@@ -111,6 +111,7 @@ namespace Sage.UI.WorkingArea
         {
             IWorkingAreaPanel panel = new DataSetPanel((DataSetGadget)gadget);
             panel.Name = name;
+            panel.Id = _Name;
             panel.PreferredHeight = _PreferredHeight;
             panel.PreferredWidth = _PreferredWidth;
             panel.HeightCanGrow = _HeightCanGrow;

@@ -1,0 +1,169 @@
+using System;
+using System.Data;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Sage.UI.WorkingArea;
+using Xunit;
+
+namespace SageUIWorkingArea.Tests
+{
+    public class DataSetTests
+    {
+        private const string Templates = "DataSetGadget/ERP.DataSetGadget.xml";
+
+        private static IWorkingAreaPanel Panel(TestArea area, string name)
+        {
+            return area.Shell._Page.Workspace.GetPanel(name);
+        }
+
+        private static WebBrowser Browser(TestArea area, string name)
+        {
+            return (WebBrowser)TestArea.Field(Panel(area, name).Container, "Browser");
+        }
+
+        private static string Page(TestArea area, string name, string expected)
+        {
+            Assert.True(TestArea.WaitFor(() => Browser(area, name).DocumentText.Contains(expected)), Browser(area, name).DocumentText);
+            return Browser(area, name).DocumentText;
+        }
+
+        private static string PanelError(TestArea area, string name)
+        {
+            PanelFrame frame = (PanelFrame)Panel(area, name).Frame;
+            return ((ErrorProvider)TestArea.Field(frame, "PanelErrorProvider")).GetError((Control)TestArea.Field(frame, "Title"));
+        }
+
+        /// <summary>
+        /// Clicks the frame's filter button and answers the filter dialog with the value, then OK.
+        /// </summary>
+        private static void Filter(TestArea area, string name, string value)
+        {
+            Timer answer = new Timer { Interval = 100 };
+            answer.Tick += delegate
+            {
+                Form filter = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DataSetFilter");
+                if (filter == null) return;
+                answer.Stop();
+                filter.Controls.OfType<TextBox>().Single().Text = value;
+                filter.DialogResult = DialogResult.OK;
+            };
+            answer.Start();
+            object button = TestArea.Field(Panel(area, name).Frame, "DoFilter");
+            button.GetType().GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(button, new object[] { EventArgs.Empty });
+        }
+
+        [Fact]
+        public void ListPanelShowsTheQueryRowsWithCommandLinks()
+        {
+            using (TestArea area = new TestArea())
+            {
+                ShellTests.WritePage(area, "Saldos|DataSetGadget|CustomerBalances");
+                area.Edit("ERP.WorkingAreaShell.xml", "</Accesses>", "</Accesses><Parameters><Parameter Name=\"MinBalance\" Value=\"0\" /></Parameters>");
+                area.Run("Default");
+
+                string page = Page(area, "Saldos", "Gama Servi&#231;os, Lda.");
+                Assert.Contains("<a href=\"sage:Customer.C001\">C001</a>", page);
+                Assert.Contains("4.120,75", page);
+                Assert.Equal("", PanelError(area, "Saldos"));
+
+                Browser(area, "Saldos").Navigate("sage:Customer.C003");
+                Assert.True(TestArea.WaitFor(() => area.HostOutput.Contains(TestArea.Executed("", "", "Customer.C003"))));
+            }
+        }
+
+        [Fact]
+        public void FilterValueRequeriesAndNoRowsShowTheNoDataPage()
+        {
+            using (TestArea area = new TestArea())
+            {
+                ShellTests.WritePage(area, "Saldos|DataSetGadget|CustomerBalances");
+                area.Edit("ERP.WorkingAreaShell.xml", "</Accesses>", "</Accesses><Parameters><Parameter Name=\"MinBalance\" Value=\"0\" /></Parameters>");
+                area.Run("Default");
+                Page(area, "Saldos", "Beta Com&#233;rcio");
+
+                Filter(area, "Saldos", "1000");
+
+                string page = Page(area, "Saldos", "Gama Servi&#231;os");
+                Assert.DoesNotContain("Beta Com&#233;rcio", page);
+                Assert.Contains("Alfa Distribui&#231;&#227;o", page);
+
+                Filter(area, "Saldos", "1000000");
+
+                Page(area, "Saldos", "Não existem dados para apresentar.");
+            }
+        }
+
+        [Fact]
+        public void ChartPanelPassesItsDataAndSettingsToThePage()
+        {
+            using (TestArea area = new TestArea())
+            {
+                ShellTests.WritePage(area, "Vendas|DataSetGadget|MonthlySales");
+                area.Run("Default");
+
+                string page = Page(area, "Vendas", "chart_data=");
+                Assert.Contains("amcolumn.swf", page);
+                Assert.Contains("/columnSettings.xml&chart_data=\nJaneiro;15200.00\nFevereiro;13150.50\nMarço;17800.25", page);
+            }
+        }
+
+        [Fact]
+        public void GaugePanelDrawsTheGaugeImageForItsValue()
+        {
+            using (TestArea area = new TestArea())
+            {
+                ShellTests.WritePage(area, "Objectivo|DataSetGadget|SalesTarget");
+                area.Run("Default");
+
+                Page(area, "Objectivo", "<img id=\"gauge\" src=\"file://");
+                dynamic panel = Panel(area, "Objectivo");
+                Assert.Equal(99921.55f, (float)panel.ValueGauge);
+                Assert.Equal(150000f, (float)panel.MaxValueGauge);
+                Assert.Equal("Realizado", (string)panel.LabelGauge);
+                Assert.Equal(1, (int)panel.ShapeTypeGauge);
+
+                string file = Path.Combine(area.Folder, "gauge.png");
+                panel.LoadGauge(file);
+                using (Bitmap image = new Bitmap(file))
+                    Assert.Equal(Panel(area, "Objectivo").Container.Width - 20, image.Width);
+            }
+        }
+
+        [Fact]
+        public void CachedDataIsPersistedThroughTheHostAndReusedWithoutTheDatabase()
+        {
+            using (TestArea area = new TestArea())
+            {
+                ShellTests.WritePage(area, "Vendas|DataSetGadget|MonthlySales");
+                area.Run("Default");
+                Page(area, "Vendas", "Janeiro;15200.00");
+                Assert.True(TestArea.WaitFor(() => Directory.GetFiles(Path.Combine(area.Folder, "cache")).Any(f => File.ReadAllText(f).Contains("<Data>"))));
+
+                string settings = Path.Combine(area.Folder, "Host.settings.xml");
+                File.WriteAllText(settings, File.ReadAllText(settings).Replace("Port=55432", "Port=1"));
+                area.Run("Default");
+
+                Page(area, "Vendas", "Janeiro;15200.00");
+                Assert.Equal("", PanelError(area, "Vendas"));
+            }
+        }
+
+        [Fact]
+        public void WrongQueryShowsTheFrameError()
+        {
+            using (TestArea area = new TestArea())
+            {
+                ShellTests.WritePage(area, "Vendas|DataSetGadget|MonthlySales");
+                area.Edit(Templates, "FROM vendas_mensais ORDER BY mes\" />", "FROM no_such_table\" />");
+                area.Run("Default");
+
+                Assert.True(TestArea.WaitFor(() => PanelError(area, "Vendas") != ""));
+                Assert.True(((Label)TestArea.Field(Panel(area, "Vendas").Frame, "ErrorDescription")).Visible);
+                Assert.Contains("no_such_table", PanelError(area, "Vendas"));
+            }
+        }
+    }
+}
