@@ -152,6 +152,27 @@ namespace SageUIWorkingArea.Tests
         }
 
         [Fact]
+        public void RefreshPanelByNameRequeriesTheSource()
+        {
+            using (TestArea area = new TestArea())
+            {
+                ShellTests.WritePage(area, "Vendas|DataSetGadget|MonthlySales");
+                area.Run("Default");
+                Page(area, "Vendas", "Janeiro;15200.00");
+                Cache cache = Panel(area, "Vendas").Gadget._Cache;
+                Assert.True(TestArea.WaitFor(() => cache.LastUpdate > DateTime.MinValue));
+                DateTime first = cache.LastUpdate;
+                System.Threading.Thread.Sleep(1100);
+
+                area.Container.Shell.RefreshPanel("Vendas");
+
+                Assert.True(TestArea.WaitFor(() => cache.LastUpdate > first));
+                Page(area, "Vendas", "Janeiro;15200.00");
+                Assert.Equal("", PanelError(area, "Vendas"));
+            }
+        }
+
+        [Fact]
         public void WrongQueryShowsTheFrameError()
         {
             using (TestArea area = new TestArea())
