@@ -220,10 +220,13 @@ namespace Sage.UI.WorkingArea
         private void LoadFavorites()
         {
             XmlNode generalsection = _Panel.AdditionalConfiguration.SelectSingleNode("General//Favorites");
+            if (_Panel.FavoritesConfiguration != null && _Panel.FavoritesConfiguration.Attributes["Width"] != null)
+                generalsection = _Panel.FavoritesConfiguration;
 
-            // Image size comes from the Favorites element under General. A missing section, a
-            // missing attribute or a non-numeric value falls back to 32, so Width="48" alone gives
-            // 48 by 32.
+            // Image size comes from the page's Favorites element, where the chosen size is saved,
+            // or else from the Favorites element under the template's General. A missing section,
+            // a missing attribute or a non-numeric value falls back to 32, so Width="48" alone
+            // gives 48 by 32.
             int height;
             try { height = int.Parse(generalsection.Attributes["Height"].Value); }
             catch { height = 32; };
