@@ -91,7 +91,7 @@ namespace Sage.UI.WorkingArea
 
                     // Example: Tag "R1;Sales " with no Image gives Sales, and the path
                     // <base>\<gadget name>\<thumbnail code>\Sales.jpg.
-                    reportImage = Path.Combine(_Shell.Context.PathInfo.BaseWorkingAreaFilesPath, string.Format(@"{0}\{1}\{2}.jpg", this._Name, _ThumbnailCode, reportImage));
+                    reportImage = Path.Combine(_Shell.Context.PathInfo.BaseWorkingAreaFilesPath, this._Name, _ThumbnailCode, reportImage + ".jpg");
 
                     _Panel.SetPreviewPicture(reportImage);
                 }
