@@ -164,10 +164,16 @@ namespace Sage.UI.WorkingArea
 
         public void EnableLink(string commandId, bool enable)
         {
+            foreach (IWorkingAreaPanel panel in _Panels)
+                if (panel is ProcessFlowPanel)
+                    ((ProcessFlowPanel)panel).EnableLink(commandId, enable);
         }
 
         public void EnableAllLinks(bool enable)
         {
+            foreach (IWorkingAreaPanel panel in _Panels)
+                if (panel is ProcessFlowPanel)
+                    ((ProcessFlowPanel)panel).EnableAllLinks(enable);
         }
 
         public void Dispose()

@@ -104,6 +104,7 @@ namespace Sage.UI.WorkingArea
         public override void Load(IWorkingAreaPanel panel)
         {
             ProcessFlowPanel p = (ProcessFlowPanel) panel;
+            _Panel = p;
 
             // Each call adds another menu handler, so loading the same panel twice fires each pick
             // twice.

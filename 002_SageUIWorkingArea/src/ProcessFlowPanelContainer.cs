@@ -65,8 +65,11 @@ namespace Sage.UI.WorkingArea
             this.DrawingPanel.ResizePanel();
             base.OnResize(e);
 
-            _GradientTop = System.Drawing.Color.FromArgb(Shell.Context.ApplicationInfo.GradientTopPanel);
-            _GradientBottom = System.Drawing.Color.FromArgb(Shell.Context.ApplicationInfo.GradientBottomPanel);
+            if (Shell != null)
+            {
+                _GradientTop = System.Drawing.Color.FromArgb(Shell.Context.ApplicationInfo.GradientTopPanel);
+                _GradientBottom = System.Drawing.Color.FromArgb(Shell.Context.ApplicationInfo.GradientBottomPanel);
+            }
 
             _BackgroundBrush = new LinearGradientBrush(new Point(0, 0),
                                  new Point(0, this.Size.Height),
