@@ -528,7 +528,10 @@ namespace Sage.UI.WorkingArea
                     }
 
                     //now add the panel
-                    panelId = itemTypeForm.SelectedPanelGadget + "." + panelId + "." + (_Panels.Count + 1).ToString();
+                    int number = _Panels.Count + 1;
+                    while (_Panels.ContainsKey(itemTypeForm.SelectedPanelGadget + "." + panelId + "." + number.ToString()))
+                        number++;
+                    panelId = itemTypeForm.SelectedPanelGadget + "." + panelId + "." + number.ToString();
 
                     //define the new association: <panel id, node>
                     _Panels.Add(panelId, panel);

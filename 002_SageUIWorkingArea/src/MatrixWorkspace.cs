@@ -49,8 +49,23 @@ namespace Sage.UI.WorkingArea
         /// </summary>
         public bool AddPanel(IWorkingAreaPanel panel)
         {
-            int width = panel.PreferredWidth, height = panel.PreferredHeight;
-            Point position = new Point(1, _Rows + 1);
+            Point position;
+            if (!Place(panel.PreferredWidth, panel.PreferredHeight, out position))
+                return false;
+
+            panel.Width = panel.PreferredWidth;
+            panel.Height = panel.PreferredHeight;
+            panel.MatrixPosition = position;
+            _Panels.Add(panel);
+            return true;
+        }
+
+        /// <summary>
+        /// Takes the cells of the first spot where a panel of that size fits.
+        /// </summary>
+        internal bool Place(int width, int height, out Point position)
+        {
+            position = new Point(1, _Rows + 1);
             for (int row = 1; row <= _Rows && position.Y > _Rows; row++)
                 for (int column = 1; column <= Columns; column++)
                     if (IsFree(row, column, width, height))
@@ -61,16 +76,16 @@ namespace Sage.UI.WorkingArea
 
             if (width < 1 || height < 1 || !IsFree(position.Y, position.X, width, height))
                 return false;
-
-            panel.Width = width;
-            panel.Height = height;
-            panel.MatrixPosition = position;
             Seize(position.Y, position.X, width, height);
-            _Panels.Add(panel);
             return true;
         }
 
-        private bool IsFree(int row, int column, int width, int height)
+        internal int Rows
+        {
+            get { return _Rows; }
+        }
+
+        internal bool IsFree(int row, int column, int width, int height)
         {
             if (column + width - 1 > Columns || row + height - 1 > MaxRows)
                 return false;

@@ -3,8 +3,9 @@
  * the host's part and no more: a window holding a ShellContainer; Shell.Context filled from
  * Host.settings.xml; the text of RequestCachedData/PersistCachedData kept in files of the cache
  * folder; each Execute written to standard output; Shell.Run(theme, false) with the theme from the
- * command line. The user's customised page configuration lives in the custom folder, seeded from
- * the shipped one on the first start.
+ * command line. The user's customised page configuration lives in the custom folder, which the
+ * first start fills with a copy of the shipped working-area files (the page configuration and the
+ * gadgets' thumbnails beside it).
  */
 using System;
 using System.IO;
@@ -69,12 +70,8 @@ namespace Host
             context.CompanyInfo.DatabaseFilesPath = context.PathInfo.CustomFilesPath;
 
             string configuration = context.ApplicationInfo.Code + ".WorkingAreaShell.xml";
-            string custom = Path.Combine(context.PathInfo.CustomWorkingAreaFilesPath, configuration);
-            if (!File.Exists(custom))
-            {
-                Directory.CreateDirectory(context.PathInfo.CustomWorkingAreaFilesPath);
-                File.Copy(Path.Combine(context.PathInfo.BaseWorkingAreaFilesPath, configuration), custom);
-            }
+            if (!File.Exists(Path.Combine(context.PathInfo.CustomWorkingAreaFilesPath, configuration)))
+                Copy(context.PathInfo.BaseWorkingAreaFilesPath, context.PathInfo.CustomWorkingAreaFilesPath);
 
             string cache = Path.Combine(folder, paths.GetAttribute("Cache"));
             Directory.CreateDirectory(cache);
@@ -91,6 +88,18 @@ namespace Host
             {
                 Console.WriteLine("Execute: caption=\"" + linkCaption + "\" commandId=\"" + commandId + "\" commandData=\"" + commandData + "\"");
             };
+        }
+
+        /// <summary>
+        /// Copies a folder with its files and subfolders.
+        /// </summary>
+        public static void Copy(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (string file in Directory.GetFiles(from))
+                File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
+            foreach (string folder in Directory.GetDirectories(from))
+                Copy(folder, Path.Combine(to, Path.GetFileName(folder)));
         }
     }
 }

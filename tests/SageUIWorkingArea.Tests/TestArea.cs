@@ -25,7 +25,7 @@ namespace SageUIWorkingArea.Tests
         public TestArea()
         {
             string shipped = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "..", "002_SageUIWorkingArea", "WorkingArea"));
-            Copy(shipped, Path.Combine(Folder, "files"));
+            Host.Program.Copy(shipped, Path.Combine(Folder, "files"));
             File.WriteAllText(Path.Combine(Folder, "Host.settings.xml"),
                 File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Host.settings.xml"))
                     .Replace("../../../../../002_SageUIWorkingArea/WorkingArea", "files"));
@@ -102,15 +102,6 @@ namespace SageUIWorkingArea.Tests
         public static object Field(object owner, string name)
         {
             return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-        }
-
-        private static void Copy(string from, string to)
-        {
-            Directory.CreateDirectory(to);
-            foreach (string file in Directory.GetFiles(from))
-                File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
-            foreach (string folder in Directory.GetDirectories(from))
-                Copy(folder, Path.Combine(to, Path.GetFileName(folder)));
         }
 
         public void Dispose()

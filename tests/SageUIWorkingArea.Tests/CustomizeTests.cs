@@ -1,0 +1,105 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Sage.UI.WorkingArea;
+using Xunit;
+
+namespace SageUIWorkingArea.Tests
+{
+    public class CustomizeTests
+    {
+        private static string Saved(TestArea area)
+        {
+            return File.ReadAllText(Path.Combine(area.Folder, "custom", "UI", "WorkingArea", "ERP.WorkingAreaShell.xml"));
+        }
+
+        private static TestArea Start()
+        {
+            TestArea area = new TestArea();
+            ShellTests.WritePage(area, "Empresa|CompanyInfoGadget|CompanyCard", "Favoritos|FavoritesGadget|Favorites");
+            area.Run("Default");
+            return area;
+        }
+
+        [Fact]
+        public void AddRenameSetParameterAndDeleteAreWrittenAndShown()
+        {
+            using (TestArea area = Start())
+            {
+                ContextBuilder builder = area.Container.Shell.ContextBuilder;
+
+                builder.AddPanel("Default", "DataSetGadget", "CustomerBalances", "Saldos", true);
+                Assert.Contains("<General Name=\"Saldos\" Gadget=\"DataSetGadget\" PanelTemplate=\"CustomerBalances\" />", Saved(area));
+                Assert.Contains("<Parameter Name=\"MinBalance\" Value=\"0\" />", Saved(area));
+                Assert.NotNull(area.Shell._Page.Workspace.GetPanel("Saldos"));
+
+                builder.PanelName("Default", "Saldos", "Clientes devedores", true);
+                Assert.Null(area.Shell._Page.Workspace.GetPanel("Saldos"));
+                Assert.NotNull(area.Shell._Page.Workspace.GetPanel("Clientes devedores"));
+
+                builder.PanelParameter("Default", "Clientes devedores", "MinBalance", "1000", true);
+                Assert.Contains("<Parameter Name=\"MinBalance\" Value=\"1000\" />", Saved(area));
+                Assert.Equal("1000", ((dynamic)area.Shell._Page.Workspace.GetPanel("Clientes devedores")).Parameters[0].Value);
+
+                builder.DeletePanel("Default", "Empresa", true);
+                Assert.DoesNotContain("CompanyCard", Saved(area));
+                Assert.Null(area.Shell._Page.Workspace.GetPanel("Empresa"));
+                Assert.Equal(new System.Drawing.Point(1, 1), area.Shell._Page.Workspace.GetPanel("Favoritos").MatrixPosition);
+            }
+        }
+
+        [Fact]
+        public void DialogReorderThenOkWritesTheNewOrder()
+        {
+            using (TestArea area = Start())
+            {
+                Timer driver = new Timer { Interval = 100 };
+                driver.Tick += delegate
+                {
+                    CustomizeTheme dialog = Application.OpenForms.OfType<CustomizeTheme>().FirstOrDefault();
+                    if (dialog == null) return;
+                    driver.Stop();
+                    TreeView list = dialog.listTreeView;
+                    list.SelectedNode = list.Nodes[1];
+                    ((Button)TestArea.Field(dialog, "upDutton")).PerformClick();
+                    dialog.DialogResult = DialogResult.OK;
+                };
+                driver.Start();
+
+                area.Container.Shell.ContextBuilder.Edit("Default");
+
+                string saved = Saved(area);
+                Assert.True(saved.IndexOf("Favoritos") < saved.IndexOf("Empresa"));
+                Assert.Equal(new System.Drawing.Point(1, 1), area.Shell._Page.Workspace.GetPanel("Favoritos").MatrixPosition);
+            }
+        }
+
+        [Fact]
+        public void PreviewLaysOutTheConfigurationPage()
+        {
+            using (TestArea area = Start())
+            using (PreviewContainer preview = new PreviewContainer())
+            {
+                preview.Size = new System.Drawing.Size(300, 200);
+                preview.Shell = area.Container.Shell;
+                preview.LoadPreview("<WorkingAreaShell><WorkingAreas><WorkingArea NavigationBarId=\"Default\"><Pages><Page>"
+                    + "<Panel><General Name=\"Mapas\" Gadget=\"ReportFinderGadget\" PanelTemplate=\"Reports\" /></Panel>"
+                    + "<Panel><General Name=\"Empresa\" Gadget=\"CompanyInfoGadget\" PanelTemplate=\"CompanyCard\" /></Panel>"
+                    + "</Page></Pages></WorkingArea></WorkingAreas></WorkingAreaShell>");
+                preview.Run();
+
+                Control[] frames = preview.Controls.Cast<Control>().ToArray();
+                Assert.Equal(3, frames.Length);
+                IPanelFrame reports = (IPanelFrame)frames.Single(f => ((IPanelFrame)f).Name == "Mapas");
+                IPanelFrame company = (IPanelFrame)frames.Single(f => ((IPanelFrame)f).Name == "Empresa");
+                Control free = frames.Single(f => (PreviewPanelTypes)f.Tag == PreviewPanelTypes.FreePanel);
+                Assert.Equal(new System.Drawing.Rectangle(4, 4, 292, 94), ((Control)reports).Bounds);
+                Assert.Equal(new System.Drawing.Rectangle(4, 102, 144, 94), ((Control)company).Bounds);
+                Assert.Equal(new System.Drawing.Rectangle(152, 102, 144, 94), free.Bounds);
+                Assert.NotNull(company.Client.BackgroundImage);
+            }
+        }
+    }
+}
