@@ -30,12 +30,6 @@ namespace SageUIWorkingArea.Tests
             return Browser(area, name).DocumentText;
         }
 
-        private static string PanelError(TestArea area, string name)
-        {
-            PanelFrame frame = (PanelFrame)Panel(area, name).Frame;
-            return ((ErrorProvider)TestArea.Field(frame, "PanelErrorProvider")).GetError((Control)TestArea.Field(frame, "Title"));
-        }
-
         /// <summary>
         /// Clicks the frame's filter button and answers the filter dialog with the value, then OK.
         /// </summary>
@@ -67,7 +61,7 @@ namespace SageUIWorkingArea.Tests
                 string page = Page(area, "Saldos", "Gama Servi&#231;os, Lda.");
                 Assert.Contains("<a href=\"sage:Customer.C001\">C001</a>", page);
                 Assert.Contains("4.120,75", page);
-                Assert.Equal("", PanelError(area, "Saldos"));
+                Assert.Equal("", area.PanelError("Saldos"));
 
                 Browser(area, "Saldos").Navigate("sage:Customer.C003");
                 Assert.True(TestArea.WaitFor(() => area.HostOutput.Contains(TestArea.Executed("", "", "Customer.C003"))));
@@ -147,7 +141,7 @@ namespace SageUIWorkingArea.Tests
                 area.Run("Default");
 
                 Page(area, "Vendas", "Janeiro;15200.00");
-                Assert.Equal("", PanelError(area, "Vendas"));
+                Assert.Equal("", area.PanelError("Vendas"));
             }
         }
 
@@ -168,7 +162,7 @@ namespace SageUIWorkingArea.Tests
 
                 Assert.True(TestArea.WaitFor(() => cache.LastUpdate > first));
                 Page(area, "Vendas", "Janeiro;15200.00");
-                Assert.Equal("", PanelError(area, "Vendas"));
+                Assert.Equal("", area.PanelError("Vendas"));
             }
         }
 
@@ -181,9 +175,9 @@ namespace SageUIWorkingArea.Tests
                 area.Edit(Templates, "FROM vendas_mensais ORDER BY mes\" />", "FROM no_such_table\" />");
                 area.Run("Default");
 
-                Assert.True(TestArea.WaitFor(() => PanelError(area, "Vendas") != ""));
+                Assert.True(TestArea.WaitFor(() => area.PanelError("Vendas") != ""));
                 Assert.True(((Label)TestArea.Field(Panel(area, "Vendas").Frame, "ErrorDescription")).Visible);
-                Assert.Contains("no_such_table", PanelError(area, "Vendas"));
+                Assert.Contains("no_such_table", area.PanelError("Vendas"));
             }
         }
     }

@@ -66,12 +66,6 @@ namespace SageUIWorkingArea.Tests
             return (WebBrowser)TestArea.Field(area.Shell._Page.Workspace.GetPanel(panel).Container, field);
         }
 
-        private static string PanelError(TestArea area, string panel)
-        {
-            PanelFrame frame = (PanelFrame)area.Shell._Page.Workspace.GetPanel(panel).Frame;
-            return ((ErrorProvider)TestArea.Field(frame, "PanelErrorProvider")).GetError((Control)TestArea.Field(frame, "Title"));
-        }
-
         private static void PointFeedAt(TestArea area, int port)
         {
             area.Edit(Path.Combine("NewsGadget", "ERP.NewsGadget.xml"), "http://127.0.0.1:8765/rss.xml", "http://127.0.0.1:" + port + "/rss.xml");
@@ -96,7 +90,7 @@ namespace SageUIWorkingArea.Tests
                 area.Run("Default");
 
                 Assert.True(TestArea.WaitFor(() => Browser(area, "Notícias", "NewsBrowser").DocumentText.Contains("Primeira notícia")));
-                Assert.Equal("", PanelError(area, "Notícias"));
+                Assert.Equal("", area.PanelError("Notícias"));
             }
         }
 
@@ -108,7 +102,7 @@ namespace SageUIWorkingArea.Tests
                 PointFeedAt(area, FreePort());
                 area.Run("Default");
 
-                Assert.True(TestArea.WaitFor(() => PanelError(area, "Notícias") != ""));
+                Assert.True(TestArea.WaitFor(() => area.PanelError("Notícias") != ""));
                 Assert.Equal(area.Shell.Context.ApplicationInfo.DefaultSite, Browser(area, "Notícias", "NewsBrowser").Url.ToString());
                 Assert.False((bool)TestArea.Field(area.Shell._Page.Workspace.GetPanel("Notícias").Frame, "_Loading"));
             }

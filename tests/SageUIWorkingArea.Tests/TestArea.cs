@@ -99,6 +99,15 @@ namespace SageUIWorkingArea.Tests
             } while (DateTime.Now < end);
         }
 
+        /// <summary>
+        /// The error shown on the title of the panel's frame.
+        /// </summary>
+        public string PanelError(string panel)
+        {
+            object frame = Shell._Page.Workspace.GetPanel(panel).Frame;
+            return ((ErrorProvider)Field(frame, "PanelErrorProvider")).GetError((Control)Field(frame, "Title"));
+        }
+
         public static object Field(object owner, string name)
         {
             return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
