@@ -4,7 +4,7 @@
  * keeps the document it is given, so DocumentText reads back what was set and a file: URL's
  * content becomes the document, and for each document set and each navigation it raises the load
  * events (LoadStarted, LoadCommited, LoadFinished) on the control's thread, after the call returns,
- * as an engine does. A URL of a scheme it cannot load (a command link such as sage:) raises
+ * as an engine does; a reload raises none. A URL of a scheme it cannot load (a command link such as sage:) raises
  * LoadStarted only, so the page sees the link and the navigation goes no further. It draws nothing,
  * fetches nothing from the network and runs no script; members that nothing calls throw
  * NotSupportedException.
@@ -107,8 +107,20 @@ namespace Mono.WebKit
         }
 
         void INavigation.Go(string url, LoadFlags flags) { ((INavigation)this).Go(url); }
-        void INavigation.Reload() { ((INavigation)this).Go(_Document.Url); }
-        void INavigation.Reload(ReloadOption option) { ((INavigation)this).Go(_Document.Url); }
+
+        /// <summary>
+        /// A reload shows a file: document's content again and, as a WebBrowser's Refresh does,
+        /// raises no load events. (Mono's WebBrowser reloads whenever its form is disabled, as
+        /// when a modal dialog opens.)
+        /// </summary>
+        void INavigation.Reload(ReloadOption option)
+        {
+            Uri uri;
+            if (Uri.TryCreate(_Document.Url, UriKind.Absolute, out uri) && uri.IsFile && File.Exists(uri.LocalPath))
+                _Document.Open(_Document.Url, File.ReadAllText(uri.LocalPath));
+        }
+
+        void INavigation.Reload() { ((INavigation)this).Reload(ReloadOption.None); }
         void INavigation.Stop() { }
         bool Mono.WebBrowser.DOM.INavigation.CanGoBack { get { throw new NotSupportedException(); } }
         bool Mono.WebBrowser.DOM.INavigation.CanGoForward { get { throw new NotSupportedException(); } }

@@ -26,7 +26,7 @@ namespace SageUIWorkingArea.Tests
 
         private static string Page(TestArea area, string name, string expected)
         {
-            Assert.True(TestArea.WaitFor(() => Browser(area, name).DocumentText.Contains(expected)), Browser(area, name).DocumentText);
+            Assert.True(TestArea.WaitFor(() => Browser(area, name).DocumentText.Contains(expected)), "[" + Browser(area, name).DocumentText + "] " + area.PanelError(name));
             return Browser(area, name).DocumentText;
         }
 
@@ -80,8 +80,8 @@ namespace SageUIWorkingArea.Tests
 
                 Filter(area, "Saldos", "1000");
 
+                Assert.True(TestArea.WaitFor(() => !Browser(area, "Saldos").DocumentText.Contains("Beta Com&#233;rcio")));
                 string page = Page(area, "Saldos", "Gama Servi&#231;os");
-                Assert.DoesNotContain("Beta Com&#233;rcio", page);
                 Assert.Contains("Alfa Distribui&#231;&#227;o", page);
 
                 Filter(area, "Saldos", "1000000");

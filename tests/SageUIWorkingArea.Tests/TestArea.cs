@@ -22,6 +22,15 @@ namespace SageUIWorkingArea.Tests
         public ShellContainer Container;
         private readonly StringWriter _HostOutput = new StringWriter();
 
+        /// <summary>
+        /// An exception in a window's event surfaces in the test instead of a dialog that would
+        /// wait for an answer.
+        /// </summary>
+        static TestArea()
+        {
+            Application.SetUnhandledExceptionMode(UnhandledExceptionMode.ThrowException);
+        }
+
         public TestArea()
         {
             string shipped = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "..", "002_SageUIWorkingArea", "WorkingArea"));
