@@ -122,9 +122,13 @@ namespace SageUIWorkingArea.Tests
             return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
 
+        /// <summary>
+        /// The window's last queued events run before the next test starts.
+        /// </summary>
         public void Dispose()
         {
             if (Window != null) Window.Dispose();
+            Pump(500);
             try { Directory.Delete(Folder, true); } catch (IOException) { }
         }
     }
