@@ -24,11 +24,15 @@ namespace SageUIWorkingArea.Tests
 
         /// <summary>
         /// An exception in a window's event surfaces in the test instead of a dialog that would
-        /// wait for an answer.
+        /// wait for an answer. Mono's HttpUtility builds its encoder on first use and keeps the
+        /// exception if that first use is aborted, as a data-set gadget aborts its load thread when
+        /// a page closes: every later HtmlEncode then throws ThreadAbortException. The first use
+        /// happens here, on a thread nothing aborts.
         /// </summary>
         static TestArea()
         {
             Application.SetUnhandledExceptionMode(UnhandledExceptionMode.ThrowException);
+            System.Web.HttpUtility.HtmlAttributeEncode("&");
         }
 
         public TestArea()
