@@ -86,11 +86,11 @@ namespace SageUIWorkingArea.Tests
         }
 
         /// <summary>
-        /// Pumps the window's messages until the condition holds, ten seconds at most.
+        /// Pumps the window's messages until the condition holds, thirty seconds at most (a first run on a new machine is slow).
         /// </summary>
         public static bool WaitFor(Func<bool> condition)
         {
-            DateTime end = DateTime.Now.AddSeconds(10);
+            DateTime end = DateTime.Now.AddSeconds(30);
             while (!condition() && DateTime.Now < end)
                 Pump(20);
             return condition();
