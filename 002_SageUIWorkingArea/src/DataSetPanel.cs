@@ -250,6 +250,15 @@ namespace Sage.UI.WorkingArea
 
         private void RefreshData()
         {
+            ReplaceParams();
+            _Gadget.Cache.DoRefresh();
+        }
+
+        /// <summary>
+        /// Writes the panel's current parameter values into the command of its configuration.
+        /// </summary>
+        internal void ReplaceParams()
+        {
             // Prefers the DataSet whose Id matches the company's client data provider and
             // otherwise falls back to the first DataSet/Command, so one configuration can carry
             // provider-specific commands.
@@ -257,11 +266,8 @@ namespace Sage.UI.WorkingArea
             if (DataSetNode == null)
                 DataSetNode = AdditionalConfiguration.SelectSingleNode("DataSet/Command");
 
-            // The substituted expression replaces the attribute value in the configuration, and
-            // then the gadget's cache refresh is triggered.
+            // The substituted expression replaces the attribute value in the configuration.
             DataSetNode.Attributes["Expression"].InnerXml = ReplaceNewParams(DataSetNode.Attributes["Expression"].Value);
-
-            _Gadget.Cache.DoRefresh();
         }
 
         private string ReplaceNewParams(string Expression)

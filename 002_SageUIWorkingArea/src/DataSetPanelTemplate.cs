@@ -248,6 +248,8 @@ namespace Sage.UI.WorkingArea
             dataSetPanel.AdditionalConfiguration = finalConfiguration;
 
             dataSetPanel.AdditionalConfiguration = finalConfiguration;
+            if (dataSetPanel.Parameters.Count > 0)
+                dataSetPanel.ReplaceParams();
         }
 
         #endregion

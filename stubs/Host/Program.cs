@@ -75,14 +75,18 @@ namespace Host
 
             string cache = Path.Combine(folder, paths.GetAttribute("Cache"));
             Directory.CreateDirectory(cache);
+            // The library calls these from its worker threads, at once for panels with the same query.
+            object cacheFiles = new object();
             container.RequestCachedData += delegate(string panelId, out string cachedData)
             {
                 string file = Path.Combine(cache, CacheManager.GetMD5Hash(panelId) + ".txt");
-                cachedData = File.Exists(file) ? File.ReadAllText(file) : null;
+                lock (cacheFiles)
+                    cachedData = File.Exists(file) ? File.ReadAllText(file) : null;
             };
             container.PersistCachedData += delegate(string panelId, string cachedData)
             {
-                File.WriteAllText(Path.Combine(cache, CacheManager.GetMD5Hash(panelId) + ".txt"), cachedData);
+                lock (cacheFiles)
+                    File.WriteAllText(Path.Combine(cache, CacheManager.GetMD5Hash(panelId) + ".txt"), cachedData);
             };
             container.Execute += delegate(string linkCaption, string commandId, string commandData)
             {

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Data.Odbc;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -146,23 +147,30 @@ namespace SageUIWorkingArea.Tests
         }
 
         [Fact]
-        public void RefreshPanelByNameRequeriesTheSource()
+        public void RefreshPanelByNameRequeriesTheSourceWithThePanelsParameters()
         {
             using (TestArea area = new TestArea())
+            using (OdbcConnection erp = new OdbcConnection("Driver={PostgreSQL Unicode};Server=127.0.0.1;Port=55432;Database=erp;Uid=postgres;"))
             {
-                ShellTests.WritePage(area, "Vendas|DataSetGadget|MonthlySales");
+                ShellTests.WritePage(area, "Saldos|DataSetGadget|CustomerBalances");
+                area.Edit("ERP.WorkingAreaShell.xml", "</Accesses>", "</Accesses><Parameters><Parameter Name=\"MinBalance\" Value=\"1000\" /></Parameters>");
                 area.Run("Default");
-                Page(area, "Vendas", "Janeiro;15200.00");
-                Cache cache = Panel(area, "Vendas").Gadget._Cache;
-                Assert.True(TestArea.WaitFor(() => cache.LastUpdate > DateTime.MinValue));
-                DateTime first = cache.LastUpdate;
-                System.Threading.Thread.Sleep(1100);
+                Assert.DoesNotContain("Beta Com&#233;rcio", Page(area, "Saldos", "Gama Servi&#231;os"));
+                erp.Open();
+                new OdbcCommand("INSERT INTO clientes VALUES ('C005', 'Epsilon Novo, Lda.', 2000)", erp).ExecuteNonQuery();
+                try
+                {
+                    area.Container.Shell.RefreshPanel("Saldos");
 
-                area.Container.Shell.RefreshPanel("Vendas");
-
-                Assert.True(TestArea.WaitFor(() => cache.LastUpdate > first));
-                Page(area, "Vendas", "Janeiro;15200.00");
-                Assert.Equal("", area.PanelError("Vendas"));
+                    string page = Page(area, "Saldos", "Epsilon Novo");
+                    Assert.DoesNotContain("Beta Com&#233;rcio", page);
+                    Assert.Contains("Alfa Distribui&#231;&#227;o", page);
+                    Assert.Equal("", area.PanelError("Saldos"));
+                }
+                finally
+                {
+                    new OdbcCommand("DELETE FROM clientes WHERE codigo = 'C005'", erp).ExecuteNonQuery();
+                }
             }
         }
 

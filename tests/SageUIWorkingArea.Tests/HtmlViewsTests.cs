@@ -117,6 +117,7 @@ namespace SageUIWorkingArea.Tests
                 WebBrowser card = Browser(area, "Empresa", "Browser");
                 Assert.True(TestArea.WaitFor(() => card.DocumentText.Contains("Empresa Demonstração, Lda.")));
                 Assert.Contains("500000000", card.DocumentText);
+                Assert.Contains("<p>Rua Principal, 1<br>1000-001 Lisboa</p>", card.DocumentText);
 
                 card.Navigate("sage:CompanyData/Dados da empresa");
 

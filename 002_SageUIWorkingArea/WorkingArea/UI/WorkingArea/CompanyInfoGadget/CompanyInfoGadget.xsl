@@ -26,10 +26,25 @@
   <xsl:template name="item">
     <xsl:choose>
       <xsl:when test="@Command != ''">
-        <a href="sage:{@Command}/{@Value}"><xsl:value-of select="@Value" /></a>
+        <a href="sage:{@Command}/{@Value}"><xsl:call-template name="lines" /></a>
       </xsl:when>
       <xsl:otherwise>
-        <xsl:value-of select="@Value" />
+        <xsl:call-template name="lines" />
+      </xsl:otherwise>
+    </xsl:choose>
+  </xsl:template>
+  <!-- The gadget writes each line break of the address as the two characters \n. -->
+  <xsl:template name="lines">
+    <xsl:param name="text" select="@Value" />
+    <xsl:choose>
+      <xsl:when test="contains($text, '\n')">
+        <xsl:value-of select="substring-before($text, '\n')" /><br />
+        <xsl:call-template name="lines">
+          <xsl:with-param name="text" select="substring-after($text, '\n')" />
+        </xsl:call-template>
+      </xsl:when>
+      <xsl:otherwise>
+        <xsl:value-of select="$text" />
       </xsl:otherwise>
     </xsl:choose>
   </xsl:template>
