@@ -3,9 +3,10 @@
  * it when MONO_BROWSER_ENGINE=webkit: the assembly mono-webkit, class Mono.WebKit.WebBrowser. It
  * keeps the document it is given, so DocumentText reads back what was set and a file: URL's
  * content becomes the document, and for each document set and each navigation it raises the load
- * events (LoadStarted, LoadCommited, LoadFinished) on the control's thread, after the call returns,
- * as an engine does; a reload raises none. A URL of a scheme it cannot load (a command link such as sage:) raises
- * LoadStarted only, so the page sees the link and the navigation goes no further. It draws nothing,
+ * events (LoadStarted, LoadCommited, LoadFinished) on the control's thread, a tenth of a second
+ * after the call, as an engine takes a while to load a document; a reload raises none. A URL of a
+ * scheme it cannot load (a command link such as sage:) raises LoadStarted only, so the page sees
+ * the link and the navigation goes no further. It draws nothing,
  * fetches nothing from the network and runs no script; members that nothing calls throw
  * NotSupportedException.
  */
@@ -42,10 +43,18 @@ namespace Mono.WebKit
                 _Document.Open(url, html);
             _Control.BeginInvoke(new MethodInvoker(delegate
             {
-                if (_LoadStarted != null) _LoadStarted(this, new LoadStartedEventArgs(url, ""));
-                if (!loads) return;
-                if (_LoadCommited != null) _LoadCommited(this, new LoadCommitedEventArgs(url));
-                if (_LoadFinished != null) _LoadFinished(this, new LoadFinishedEventArgs(url));
+                // An engine takes a while to load a document: by then a caller on another thread has returned.
+                Timer loading = new Timer { Interval = 100 };
+                loading.Tick += delegate
+                {
+                    loading.Dispose();
+                    if (!_Initialized) return;
+                    if (_LoadStarted != null) _LoadStarted(this, new LoadStartedEventArgs(url, ""));
+                    if (!loads) return;
+                    if (_LoadCommited != null) _LoadCommited(this, new LoadCommitedEventArgs(url));
+                    if (_LoadFinished != null) _LoadFinished(this, new LoadFinishedEventArgs(url));
+                };
+                loading.Start();
             }));
         }
 
