@@ -787,8 +787,9 @@ namespace DashboardDataAdapter
                                " GROUP BY ALMACEN" +
                                " ORDER BY ALMACEN";
                     break;
-                // Purchases per warehouse. Unlike the other supplier queries, invoices are negated
-                // by series 'C' here.
+                // Purchases per warehouse. Series 'C' invoices stored with a positive amount are
+                // negated here; stored negative, they keep their sign as in the other supplier
+                // queries.
                 case "ResumenComprasAlmacen":
                     consulta = "SELECT ALMACEN AS ALMACEN, " +
                                "	   SUM( TOTAL ) AS TOTAL " +
@@ -812,7 +813,7 @@ namespace DashboardDataAdapter
                                " " +
                                " SELECT " +
                                "	IIF( FACPROT.CCODALM = '' OR FACPROT.CCODALM IS NULL, 'Vacío', FACPROT.CCODALM + ' ' + IIF( MAX( ALMACEN.CNOMBRE ) IS NULL, '', MAX( ALMACEN.CNOMBRE ) ) ) AS ALMACEN, " +
-                               "	ROUND( SUM( IIF(FACPROT.CSERIE = 'C', -1, 1 ) * FACPROT.NTOTNETOD * FACPROT.NVALEURO ), CINT( MAX(DIVISAS.nDecRes)) ) AS TOTAL " +
+                               "	ROUND( SUM( IIF(FACPROT.CSERIE = 'C' AND FACPROT.NTOTNETOD > 0, -1, 1 ) * FACPROT.NTOTNETOD * FACPROT.NVALEURO ), CINT( MAX(DIVISAS.nDecRes)) ) AS TOTAL " +
                                "  FROM " +
                                "  ( " +
                                "( " +
@@ -962,6 +963,7 @@ namespace DashboardDataAdapter
                                "             OR " +
                                "             FACPROT.CSERIE = 'R' AND " +
                                "             LEFT( FACPROT.CSERIE + SPACE( 7 - LEN( CSTR( FACPROT.NNUMFAC ) ) ) + CSTR( FACPROT.NNUMFAC ), 8 ) " +
+                               "                 NOT IN ( SELECT FACRECDP.CFACORIGEN FROM FACRECDP LEFT JOIN FACPROT ON FACRECDP.CFACREC = LEFT( FACPROT.CSERIE + SPACE( 7 - LEN( CSTR( FACPROT.NNUMFAC ) ) ) + CSTR( FACPROT.NNUMFAC ), 8 ) WHERE FACPROT.LGETLINREC = TRUE ) " +
                                "         ) " +
                                "      )" +
                                " GROUP BY FACPROT.CCODPRO" +
@@ -1553,13 +1555,14 @@ namespace DashboardDataAdapter
                     bool PRIMER_ANO = true;
 
                     //Recorremos los años necesarios
-                    if (ANOS_ATRAS == 0 && MESES_ATRAS >= DIAS)
+                    if (MESES_ATRAS % 12 >= DIAS)
                         ANOS_ATRAS++;
 
-                    // When the look-back reaches into the previous calendar year, ANOS_ATRAS is
-                    // raised by one so the outer loop visits that year. For example, in month 2
-                    // with 3 months back, it visits months 2 and 1 of this year, then 12 and 11 of
-                    // the year before. In month 11 with 3 months back it stays in one year, giving
+                    // When the months left over after the whole years reach into an earlier calendar
+                    // year, ANOS_ATRAS is raised by one so the outer loop visits that year. For
+                    // example, in month 2 with 3 months back, it visits months 2 and 1 of this year,
+                    // then 12 and 11 of the year before; with 14 months back it visits the two years
+                    // before. In month 11 with 3 months back it stays in one year, giving
                     // months 11, 10, 9 and 8.
                     while (ANOS_ATRAS >= 0)
                     {

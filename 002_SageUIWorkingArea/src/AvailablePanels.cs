@@ -149,12 +149,12 @@ namespace Sage.UI.WorkingArea
                 // lands on the last leaf of the category above, so moving up skips the header;
                 // otherwise it goes to the first child.
                 e.Cancel = true;
-                // Select and show the first child
+                // Select and show the child
                 if (this._previous && e.Node.Index > 0)
                     this.listTreeView.SelectedNode = e.Node.PrevNode.LastNode;
                 else
                     this.listTreeView.SelectedNode = e.Node.FirstNode;
-                e.Node.Nodes[0].EnsureVisible();
+                this.listTreeView.SelectedNode.EnsureVisible();
             }
 
             // Reset after every selection so that only the selection caused by the key press
@@ -207,13 +207,14 @@ namespace Sage.UI.WorkingArea
         }
 
         /// <summary>
-        /// Returns to step one. OK keeps whatever enabled state it had, and the parameter controls
-        /// are kept for when Next is pressed again.
+        /// Returns to step one. OK is disabled until Next is pressed again, and the parameter
+        /// controls are kept for when Next is pressed again.
         /// </summary>
         private void previousButton_Click(object sender, EventArgs e)
         {
             this.previousButton.Enabled = false;
             this.nextButton.Enabled = true;
+            this.OkButton.Enabled = false;
 
             this.label2.Text = "Seleccionar el tipo de panel";
             this.label1.Text = "Seleccione el nuevo panel a añadir en el área del escritorio, entre los paneles disponibles";
@@ -640,7 +641,8 @@ namespace Sage.UI.WorkingArea
         {
             this.parametersPanel.Controls.Clear();
 
-            string[] nodes = this._CurrentNode.Tag.ToString().Split(',');
+            // The parameters are the last field, so they keep their own commas.
+            string[] nodes = this._CurrentNode.Tag.ToString().Split(new char[] { ',' }, 8);
 
             string name = "";
             Label label;
@@ -734,7 +736,7 @@ namespace Sage.UI.WorkingArea
                 this.propertiesGroupBox.Visible = true;
             }
 
-            this.parametersPanel.ResumeLayout();
+            this.propertiesPanel.ResumeLayout();
 
         }
 
@@ -745,7 +747,7 @@ namespace Sage.UI.WorkingArea
         /// </summary>
         private void textBox_Validating(object sender, CancelEventArgs e)
         {
-            string dataType = ((TextBox)sender).Tag.ToString().ToLower();
+            string dataType = Convert.ToString(((TextBox)sender).Tag).ToLower();
             string value = ((TextBox)sender).Text;
             string message, messageTitle;
             if (dataType == "system.integer" || dataType == "integer")

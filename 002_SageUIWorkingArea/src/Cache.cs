@@ -323,11 +323,17 @@ namespace Sage.UI.WorkingArea
 
                     Clear();
 
-                    if (Refresh != null)
-                        Refresh(this);
-
-                    _Refreshing = false;
-                    _RefreshingThread = null;
+                    // A listener that throws still ends the refresh, so later ones run.
+                    try
+                    {
+                        if (Refresh != null)
+                            Refresh(this);
+                    }
+                    finally
+                    {
+                        _Refreshing = false;
+                        _RefreshingThread = null;
+                    }
                     result = true;
                 }
             }
@@ -355,11 +361,16 @@ namespace Sage.UI.WorkingArea
                 else
                     Clear();
 
-                if (Refresh != null)
-                    Refresh(this);
-
-                _Refreshing = false;
-                _RefreshingThread = null;
+                try
+                {
+                    if (Refresh != null)
+                        Refresh(this);
+                }
+                finally
+                {
+                    _Refreshing = false;
+                    _RefreshingThread = null;
+                }
                 result = true;
             }
 
@@ -397,9 +408,11 @@ namespace Sage.UI.WorkingArea
                     {
                         case "h":
                             frequency = new TimeSpan(number, 0, 0);
+                            result = true;
                             break;
                         case "d":
                             frequency = new TimeSpan(number, 0, 0, 0);
+                            result = true;
                             break;
                     }
                 }
@@ -491,10 +504,12 @@ namespace Sage.UI.WorkingArea
 
         public void Dispose()
         {
-            // If the cache is being refreshed, abort that thread...
-            if (_Refreshing && !_RefreshingThread.Equals(Thread.CurrentThread))
+            // If the cache is being refreshed, abort that thread; the field is read once, as the
+            // refresh may clear it meanwhile.
+            Thread refreshingThread = _RefreshingThread;
+            if (_Refreshing && refreshingThread != null && !refreshingThread.Equals(Thread.CurrentThread))
             {
-                _RefreshingThread.Abort();
+                refreshingThread.Abort();
             }
         }
         #endregion

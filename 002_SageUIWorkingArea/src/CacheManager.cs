@@ -60,7 +60,8 @@ namespace Sage.UI.WorkingArea
         {
             cache.LoadCachedData += new Cache.OnLoadCachedData(Cache_LoadCachedData);
             cache.SaveCachedData += new Cache.OnSaveCachedData(Cache_SaveCachedData);
-            _Caches.Add(cache);
+            lock (_Caches)
+                _Caches.Add(cache);
         }
 
         /// <summary>
@@ -69,7 +70,8 @@ namespace Sage.UI.WorkingArea
         /// </summary>
         public void UnregisterCache(Cache cache)
         {
-            _Caches.Remove(cache);
+            lock (_Caches)
+                _Caches.Remove(cache);
         }
 
         public void RefreshContents()
@@ -144,11 +146,15 @@ namespace Sage.UI.WorkingArea
         }
 
         /// <summary>
-        /// This runs on a thread-pool thread, not on the UI thread.
+        /// This runs on a thread-pool thread, not on the UI thread, so it walks a copy of the list
+        /// that caches registered meanwhile don't change.
         /// </summary>
         private void CheckCacheRequirements(object state, bool timedOut)
         {
-            foreach (Cache i in _Caches)
+            Cache[] caches;
+            lock (_Caches)
+                caches = _Caches.ToArray();
+            foreach (Cache i in caches)
             {
                 if (i.RawNextUpdateIn.Ticks < 0)
                     i.DoRefresh();  // refresh the content in the cache
@@ -179,6 +185,7 @@ namespace Sage.UI.WorkingArea
                 i.Dispose();
         
             _Caches.Clear();
+            _CheckCacheHandle.Close();
         }
     }
 }

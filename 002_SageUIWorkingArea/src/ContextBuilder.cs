@@ -45,6 +45,19 @@ namespace Sage.UI.WorkingArea
 
         #region public methods
         /// <summary>
+        /// A panel name as an XPath string literal, so a name with an apostrophe still matches: it
+        /// goes between double quotes, and a name with both kinds of quote is joined with concat().
+        /// </summary>
+        private static string XPathLiteral(string value)
+        {
+            if (!value.Contains("'"))
+                return "'" + value + "'";
+            if (!value.Contains("\""))
+                return "\"" + value + "\"";
+            return "concat('" + value.Replace("'", "', \"'\", '") + "')";
+        }
+
+        /// <summary>
         /// Delete a Panel
         /// </summary>
         /// <param name="theme">Panel Theme</param>
@@ -72,9 +85,9 @@ namespace Sage.UI.WorkingArea
                 if (xmlPage != null)
                 {
                     //-- Get the Panel corresponding to filter
-                    if (xmlPage.SelectSingleNode("Panel/General[@Name='" + panel + "']") != null)
+                    if (xmlPage.SelectSingleNode("Panel/General[@Name=" + XPathLiteral(panel) + "]") != null)
                     {
-                        XmlNode xmlPanel = xmlPage.SelectSingleNode("Panel/General[@Name='" + panel + "']");
+                        XmlNode xmlPanel = xmlPage.SelectSingleNode("Panel/General[@Name=" + XPathLiteral(panel) + "]");
                         // The name lives on the General child, so its parent Panel is what gets
                         // removed, together with its accesses and parameters.
                         xmlPage.RemoveChild(xmlPanel.ParentNode);
@@ -194,9 +207,9 @@ namespace Sage.UI.WorkingArea
                 if (xmlPage != null)
                 {
                     //-- Get the Panel corresponding to filter
-                    if (xmlPage.SelectSingleNode("Panel/General[@Name='" + name + "']") != null)
+                    if (xmlPage.SelectSingleNode("Panel/General[@Name=" + XPathLiteral(name) + "]") != null)
                     {
-                        xmlPage.SelectSingleNode("Panel/General[@Name='" + name + "']").Attributes["Name"].Value = newName;
+                        xmlPage.SelectSingleNode("Panel/General[@Name=" + XPathLiteral(name) + "]").Attributes["Name"].Value = newName;
                         xmlData.Save(m);
                         if (refresh) { _Shell.Run(theme, true); }
                     }
@@ -230,10 +243,10 @@ namespace Sage.UI.WorkingArea
                 if (xmlPage != null)
                 {
                     //-- Get the Panel corresponding to filter
-                    if (xmlPage.SelectSingleNode("Panel/General[@Name='" + panel + "']") != null)
+                    if (xmlPage.SelectSingleNode("Panel/General[@Name=" + XPathLiteral(panel) + "]") != null)
                     {
                         //-- Change Filter Value
-                        XmlNode xmlPanel = xmlPage.SelectSingleNode("Panel/General[@Name='" + panel + "']");
+                        XmlNode xmlPanel = xmlPage.SelectSingleNode("Panel/General[@Name=" + XPathLiteral(panel) + "]");
                         xmlPanel.ParentNode.SelectSingleNode("Parameters/Parameter[@Name='" + parameter + "']").Attributes["Value"].Value = value;
 
                     }
@@ -393,12 +406,12 @@ namespace Sage.UI.WorkingArea
             m = _Shell.DataAdapter.RequestConfigurationFile(out theFile);
             if ((theFile != null) && (theFile.Length > 0))
             {
-                // When the adapter returns the "_ERROR_" marker, the method returns before any
+                // When the adapter returns the "_ERROR_" marker, the method throws before any
                 // parsing or dialog.
                 if (theFile == "_ERROR_")
                 {
                     ConfigurationException ex = new ConfigurationException(WorkingAreaShell.Localization.GetResourceString(WorkingAreaShell.LocalizationResourceIds.ErrorInvalidCustomizationChecksum));
-                    return;
+                    throw ex;
                 }
 
                 //------------------------------

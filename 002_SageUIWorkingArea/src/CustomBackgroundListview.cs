@@ -7,6 +7,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Drawing.Imaging;
+using System.Runtime.InteropServices;
 
 namespace Sage.UI.WorkingArea
 {
@@ -19,6 +20,9 @@ namespace Sage.UI.WorkingArea
         private const int WM_VSCROLL = 0x0115;
         private int _GradientTop;
         private int _GradientBottom;
+
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
 
         public CustomBackgroundListview()
         {
@@ -39,9 +43,15 @@ namespace Sage.UI.WorkingArea
         protected override void OnResize(EventArgs e)
         {
             base.OnResize(e);
+            // A collapsed list has no background to draw.
+            if (this.Width <= 0 || this.Height <= 0)
+                return;
             Bitmap bmp = new Bitmap(this.Width, this.Height);
             IntPtr hbmp = bmp.GetHbitmap();
             Image bmp2 = Image.FromHbitmap(hbmp);
+            // The GDI bitmap is Windows's; elsewhere the handle is not a GDI object.
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                DeleteObject(hbmp);
             Graphics g = Graphics.FromImage(bmp2);
             Rectangle r = new Rectangle(0, 0, this.Width, this.Height);
 
@@ -54,7 +64,10 @@ namespace Sage.UI.WorkingArea
             System.Drawing.Drawing2D.LinearGradientBrush b = new System.Drawing.Drawing2D.LinearGradientBrush(r, colorTop, colorBottom, 90f);
             g.FillRectangle(b, r);
             b.Dispose();
+            Image previous = this.BackgroundImage;
             this.BackgroundImage = (Image)bmp2.Clone();
+            if (previous != null)
+                previous.Dispose();
 
             bmp.Dispose();
             bmp2.Dispose();

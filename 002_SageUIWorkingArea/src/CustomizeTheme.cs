@@ -260,8 +260,9 @@ namespace Sage.UI.WorkingArea
         private void SelectPanel(int Index)
         {
             // Looks only among previewPanel's direct children for the control named after the tree
-            // index.
-            Panel nodePanel = (Panel)previewPanel.Controls.Find(string.Format("panel{0}", Index), false)[0];
+            // index; a panel that did not fit the grid has none.
+            Control[] found = previewPanel.Controls.Find(string.Format("panel{0}", Index), false);
+            Panel nodePanel = found.Length > 0 ? (Panel)found[0] : null;
             if (nodePanel != null)
             {
                 // The new control is bordered first, then the border of the previously selected
@@ -278,9 +279,9 @@ namespace Sage.UI.WorkingArea
                 _CurrentPanel = nodePanel;
 
                 // The tag text is matched case-insensitively: properties are disabled for news
-                // gadgets and delete is disabled for favourites gadgets.
+                // gadgets and delete is disabled for favourites gadgets and while one panel remains.
                 propertiesButton.Enabled = (listTreeView.Nodes[Index].Tag == null || !listTreeView.Nodes[Index].Tag.ToString().ToLower().Contains("newsgadget"));
-                delButton.Enabled = !(listTreeView.Nodes[Index].Tag != null && listTreeView.Nodes[Index].Tag.ToString().ToLower().Contains("favoritesgadget"));
+                delButton.Enabled = listTreeView.Nodes.Count > 1 && !(listTreeView.Nodes[Index].Tag != null && listTreeView.Nodes[Index].Tag.ToString().ToLower().Contains("favoritesgadget"));
                 
             }
         }

@@ -16,6 +16,7 @@ using System.Text;
 using System.Threading;
 using System.Xml;
 using System.IO;
+using System.Linq;
 using System.Xml.Xsl;
 using System.Web;
 
@@ -730,19 +731,19 @@ namespace Sage.UI.WorkingArea
 
                                 // For radar settings the running extremes are updated: the test
                                 // compares the absolute value while the stored value keeps its
-                                // sign and is rounded to a whole number, and dots are turned back
-                                // into commas before converting.
+                                // sign and is rounded to a whole number; the value is read in the
+                                // culture it was formatted in.
                                 if (ChartSettings.ToLower() == "radarsettings")
                                 {
-                                    if (_RadarMax < Math.Abs(Convert.ToSingle(sValue.Replace(".", ","))))
+                                    if (_RadarMax < Math.Abs(Convert.ToSingle(sValue)))
                                     {
-                                        _RadarMax = (double)Convert.ToDecimal(sValue.Replace(".", ","));
+                                        _RadarMax = (double)Convert.ToDecimal(sValue);
                                         _RadarMax = Math.Round(_RadarMax, 0);
                                     }
 
-                                    if (_RadarMin > Math.Abs(Convert.ToSingle(sValue.Replace(".", ","))))
+                                    if (_RadarMin > Math.Abs(Convert.ToSingle(sValue)))
                                     {
-                                        _RadarMin = (double)Convert.ToDecimal(sValue.Replace(".", ","));
+                                        _RadarMin = (double)Convert.ToDecimal(sValue);
                                         _RadarMin = Math.Round(_RadarMin, 0);
                                     }
                                 }
@@ -841,9 +842,9 @@ namespace Sage.UI.WorkingArea
                                     // without one gets an empty label.
                                     if (aView.Length > 3)
                                         sLabel = aView[3];
-                                    // The value text carries a dot from the earlier replacement;
-                                    // it is turned back into a comma before conversion.
-                                    fValue = Convert.ToSingle(aView[2].Replace(".", ","));                                       
+                                    // The value text carries a dot from the earlier replacement,
+                                    // so it is read in the invariant culture.
+                                    fValue = Convert.ToSingle(aView[2], System.Globalization.CultureInfo.InvariantCulture);                                       
                                 }
                                         
                                 if (viewDefinition.Attributes["ShapeType"] != null)
@@ -1520,23 +1521,23 @@ namespace Sage.UI.WorkingArea
                         graph.Attributes.Append(AddAttribute("balloon_text", "{description}</br>{value}", DocTemp));
                         Graphics.AppendChild(graph);
                     }
-                    // Dots are turned back into commas before conversion, and Math.Round rounds
+                    // The dotted values are read in the invariant culture, and Math.Round rounds
                     // halves to the nearest even number, so 2.5 becomes 2.
-                    sX = Convert.ToString(Math.Round(Convert.ToSingle(cellData[0].Replace(".", ","))));
-                    sY = Convert.ToString(Math.Round(Convert.ToSingle(cellData[1].Replace(".", ","))));
+                    sX = Convert.ToString(Math.Round(Convert.ToSingle(cellData[0], System.Globalization.CultureInfo.InvariantCulture)));
+                    sY = Convert.ToString(Math.Round(Convert.ToSingle(cellData[1], System.Globalization.CultureInfo.InvariantCulture)));
                     XmlNode Point = AddPoint(sX,sY,DocTemp);
                     Point.InnerText = cellData[6];
                     Point.Attributes.Append(AddAttribute("value", cellData[2], DocTemp));
 
                     //Max value
-                    if (MaxValue < Math.Abs(Convert.ToSingle(cellData[0].Replace(".", ","))))
+                    if (MaxValue < Math.Abs(Convert.ToSingle(cellData[0], System.Globalization.CultureInfo.InvariantCulture)))
                     {
-                        MaxValue = (double)Math.Abs(Convert.ToDecimal(cellData[0].Replace(".", ",")));
+                        MaxValue = (double)Math.Abs(Convert.ToDecimal(cellData[0], System.Globalization.CultureInfo.InvariantCulture));
                         MaxValue = Math.Round(MaxValue, 0);                        
                     }
-                    if (MaxValue < Math.Abs(Convert.ToSingle(cellData[1].Replace(".", ","))))
+                    if (MaxValue < Math.Abs(Convert.ToSingle(cellData[1], System.Globalization.CultureInfo.InvariantCulture)))
                     {
-                        MaxValue = (double)Math.Abs(Convert.ToDecimal(cellData[1].Replace(".", ",")));
+                        MaxValue = (double)Math.Abs(Convert.ToDecimal(cellData[1], System.Globalization.CultureInfo.InvariantCulture));
                         MaxValue = Math.Round(MaxValue, 0);                        
                     }                    
 
@@ -1636,8 +1637,8 @@ namespace Sage.UI.WorkingArea
 
                     //Graph current with current identifier (gid)
                     XmlNode graph_current = DocTemp.SelectSingleNode("timeline/data_set/chart/graphs/graph[@id='" + gid.ToString() + "']");
-                    sX = Convert.ToString(Math.Round(Convert.ToSingle(cellData[0].Replace(".", ","))));
-                    sY = Convert.ToString(Math.Round(Convert.ToSingle(cellData[1].Replace(".", ","))));
+                    sX = Convert.ToString(Math.Round(Convert.ToSingle(cellData[0], System.Globalization.CultureInfo.InvariantCulture)));
+                    sY = Convert.ToString(Math.Round(Convert.ToSingle(cellData[1], System.Globalization.CultureInfo.InvariantCulture)));
                     XmlNode Point = AddPoint(sX,sY,DocTemp);
                     Point.Attributes.Append(AddAttribute("value", cellData[2], DocTemp));
                     Point.Attributes.Append(AddAttribute("bullet_color", cellData[4], DocTemp));
@@ -2024,8 +2025,8 @@ namespace Sage.UI.WorkingArea
 
         /// <summary>
         /// Builds a comma-separated list of # colors with one entry per slot: 22 slots by default,
-        /// or as many as there are configured colors, so three configured colors give those three
-        /// in random order. Each slot redraws until its color is not yet in the list.
+        /// or as many as there are distinct configured colors, so three configured colors give those
+        /// three in random order. Each slot redraws until its color is not yet in the list.
         /// </summary>
         private string GetRandomColorList()
         {
@@ -2034,7 +2035,7 @@ namespace Sage.UI.WorkingArea
             string sColor = "";
 
             if (_ColorsLegend != null)
-                nLast = _ColorsLegend.GetUpperBound(0);
+                nLast = _ColorsLegend.Where(color => color != "").Distinct().Count() - 1;
 
             for (int nPos = 0; nPos <= nLast; nPos++)
             {

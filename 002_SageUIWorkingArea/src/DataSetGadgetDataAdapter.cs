@@ -102,6 +102,10 @@ namespace Sage.UI.WorkingArea
             {
                 TryLoadData();
             }
+            catch (ThreadAbortException)
+            {
+                // A newer request or Dispose aborted this load: no error and no retry.
+            }
             catch (Exception ex)
             {
                 // Exception was generated on TryLoadData, recheck with a new data request (in case of out of date cached data)
@@ -349,6 +353,7 @@ namespace Sage.UI.WorkingArea
             {
                 String command;
                 XmlNode dataSetInfo;
+                System.Collections.Generic.List<string> values;
 
                 try
                 {
@@ -365,6 +370,15 @@ namespace Sage.UI.WorkingArea
 
                     // Update current year form repository (just for backwards compatibility)
                     command = command.Replace("@Year", _Shell.Context.CompanyInfo.CurrentYear.ToString());
+
+                    // Each marker of a parameter value, with the quotes around it, becomes a query
+                    // parameter: "@p0", "@p1", ... for SQL Server, "?" in order for ODBC and OLE DB.
+                    values = new System.Collections.Generic.List<string>();
+                    command = System.Text.RegularExpressions.Regex.Replace(command, @"'\{(\d+)\}'|\{(\d+)\}", marker =>
+                    {
+                        values.Add(_Panel.CommandValues[int.Parse(marker.Groups[1].Value + marker.Groups[2].Value)]);
+                        return _Shell.Context.CompanyInfo.ClientDataProvider == ClientDataProviders.SqlNativeClientProvider ? "@p" + (values.Count - 1) : "?";
+                    });
                 }
                 catch (Exception ex)
                 {
@@ -382,6 +396,7 @@ namespace Sage.UI.WorkingArea
                         {
                             SqlConnection SQLconnection = new SqlConnection(_Shell.Context.CompanyInfo.ConnectionString);
                             SqlDataAdapter SQLdataAdapter = new SqlDataAdapter(command, SQLconnection);
+                            AddValues(SQLdataAdapter.SelectCommand, values);
                             dataSet = new DataSet();
                             // Fill opens and closes the connection itself, so no explicit Open is
                             // needed for SQL Server or OLE DB.
@@ -408,6 +423,7 @@ namespace Sage.UI.WorkingArea
                             Odbcconnection.Open();
                             dataSet = new DataSet();
                             OdbcCommand OdbcCommand = new OdbcCommand(command, Odbcconnection);
+                            AddValues(OdbcCommand, values);
                             OdbcDataReader OdbcReader = OdbcCommand.ExecuteReader();
 
                             // The reader's rows are copied by hand into one DataTable whose
@@ -481,6 +497,7 @@ namespace Sage.UI.WorkingArea
                         {
                             OleDbConnection ODBCconnection = new OleDbConnection(_Shell.Context.CompanyInfo.ConnectionString);
                             OleDbDataAdapter ODBCdataAdapter = new OleDbDataAdapter(command, ODBCconnection);
+                            AddValues(ODBCdataAdapter.SelectCommand, values);
                             dataSet = new DataSet();
                             ODBCdataAdapter.Fill(dataSet);
                             ODBCdataAdapter.Dispose();
@@ -502,6 +519,20 @@ namespace Sage.UI.WorkingArea
                     throw args.DataException;
 
                 return dataSet;
+            }
+        }
+
+        /// <summary>
+        /// Binds the parameter values in the order of their placeholders.
+        /// </summary>
+        private static void AddValues(System.Data.Common.DbCommand command, System.Collections.Generic.List<string> values)
+        {
+            for (int i = 0; i < values.Count; i++)
+            {
+                System.Data.Common.DbParameter parameter = command.CreateParameter();
+                parameter.ParameterName = "@p" + i;
+                parameter.Value = values[i];
+                command.Parameters.Add(parameter);
             }
         }
 

@@ -3,7 +3,7 @@
  * settings and sizing on to it, and forwards the container's loading-completed and execute
  * notifications to its own DataSetGadget. The frame's filter command opens a dialog built from the
  * parameter list. When the user confirms changed values, the parameters are substituted into the
- * stored base expression. The result is written into the Expression attribute of the
+ * stored base expression as markers of their values (CommandValues). The result is written into the Expression attribute of the
  * configuration's Command node, and then the gadget's cache is refreshed. AdditionalConfiguration,
  * Parameters and Expression must therefore be set before filtering.
  */
@@ -27,6 +27,25 @@ namespace Sage.UI.WorkingArea
         /// that node's Expression attribute.
         /// </summary>
         public System.Xml.XmlNode AdditionalConfiguration;
+
+        /// <summary>
+        /// The parameter values of the command, in the order of the markers {0}, {1}, ... that the
+        /// substitution writes into its Expression; the adapter binds them as query parameters.
+        /// </summary>
+        internal List<string> CommandValues = new List<string>();
+
+        #endregion
+
+        #region internal
+
+        /// <summary>
+        /// Keeps a value in the list and returns the marker that stands for it in the command.
+        /// </summary>
+        internal static string CommandValue(List<string> values, string value)
+        {
+            values.Add(value);
+            return "{" + (values.Count - 1) + "}";
+        }
 
         #endregion
 
@@ -125,7 +144,7 @@ namespace Sage.UI.WorkingArea
                 newLabel.AutoSize = true;
                 newLabel.Text = Parameter.Title;
 
-                if (newLabel.Width > LabelWidth)
+                if (newLabel.PreferredWidth > LabelWidth)
                     LabelWidth = newLabel.PreferredWidth;
             }
             LabelWidth += LabelLeft * 2;
@@ -267,12 +286,13 @@ namespace Sage.UI.WorkingArea
                 DataSetNode = AdditionalConfiguration.SelectSingleNode("DataSet/Command");
 
             // The substituted expression replaces the attribute value in the configuration.
-            DataSetNode.Attributes["Expression"].InnerXml = ReplaceNewParams(DataSetNode.Attributes["Expression"].Value);
+            DataSetNode.Attributes["Expression"].Value = ReplaceNewParams(DataSetNode.Attributes["Expression"].Value);
         }
 
         private string ReplaceNewParams(string Expression)
         {
             string toret = _Expression;
+            List<string> values = new List<string>();
 
             foreach (DataSetParameter param in _Parameters) {
                 string name = param.Name;
@@ -282,8 +302,9 @@ namespace Sage.UI.WorkingArea
 
                 switch (param.Multiplicity) {
                     // Take the fragment "C = '@'[ or C = '@']" with the value "A,B". The prefix
-                    // takes A and the bracketed part repeats for B, giving "C = 'A' or C = 'B'".
-                    // Without a [...] pair only the first value is used, through the prefix.
+                    // takes A and the bracketed part repeats for B, giving "C = '{0}' or C = '{1}'"
+                    // with A and B as CommandValues 0 and 1. Without a [...] pair only the first
+                    // value is used, through the prefix.
                     case DataSetParameter.ParameterMultiplicity.multiple:
                         string[] optionValues = param.Value.Split(',');
 
@@ -310,16 +331,16 @@ namespace Sage.UI.WorkingArea
                             value = value.Replace("}", "");
 
                             if (i == 0) 
-                                xpath += prefixXpath.Replace("@", value);
+                                xpath += prefixXpath.Replace("@", CommandValue(values, value));
                             else 
-                                xpath += repeatedXpath.Replace("@", value);
+                                xpath += repeatedXpath.Replace("@", CommandValue(values, value));
                         }
                         xpath += postfixXpath;
                         break;
 
-                    // Needs two @ marks and two values: "X >= @ and X <= @" with "{10},{20}" gives
-                    // "X >= 10 and X <= 20". With fewer than two @ marks the fragment becomes
-                    // empty.
+                    // Needs two @ marks: "X >= @ and X <= @" with "{10},{20}" gives "X >= {0} and
+                    // X <= {1}" with 10 and 20 as CommandValues; a single value stands for both
+                    // ends. With fewer than two @ marks the fragment becomes empty.
                     case DataSetParameter.ParameterMultiplicity.range:
                         string[] rangeValues = param.Value.Split(',');
 
@@ -331,26 +352,27 @@ namespace Sage.UI.WorkingArea
                                 value = value.Replace("{", "");
                                 value = value.Replace("}", "");
                                 
-                                tmp = xpath.Substring(0,open) + value;
+                                tmp = xpath.Substring(0,open) + CommandValue(values, value);
                                 tmp += xpath.Substring(open + 1, close - open - 1);
-                                value = rangeValues[1];
+                                value = rangeValues[rangeValues.Length - 1];
                                 value = value.Replace("{", "");
                                 value = value.Replace("}", "");
-                                tmp = tmp + value + xpath.Substring(close + 1);
+                                tmp = tmp + CommandValue(values, value) + xpath.Substring(close + 1);
                             }
                         xpath = tmp;
                         break;
 
-                    // Unique parameters: every @ in the fragment gets the raw value, braces
-                    // included.
+                    // Unique parameters: every @ in the fragment gets the marker of the raw value,
+                    // braces included.
                     default:
-                        xpath = xpath.Replace("@", param.Value);
+                        xpath = xpath.Replace("@", CommandValue(values, param.Value));
                         break;
                 }
 
-                toret = toret.Replace(name, xpath);
+                toret = System.Text.RegularExpressions.Regex.Replace(toret, System.Text.RegularExpressions.Regex.Escape(name) + @"(?!\w)", match => xpath);
             }
 
+            CommandValues = values;
             return toret;
         }
 

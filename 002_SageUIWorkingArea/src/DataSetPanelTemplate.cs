@@ -144,6 +144,7 @@ namespace Sage.UI.WorkingArea
             String paramMask1, paramM3, paramM4;
             int i;
             String pvl;
+            System.Collections.Generic.List<string> commandValues = ((DataSetPanel)panel).CommandValues;
 
             if ( (( additionalConfigurationCmd.SelectSingleNode("Parameters")) != null) && (paramXML != null) )
             {
@@ -197,9 +198,9 @@ namespace Sage.UI.WorkingArea
                                     pvl = pvl.Replace("{", "");
                                     pvl = pvl.Replace("}", "");
                                     if (i == 0)
-                                        paramMask2 += paramM4.Replace("@", pvl);
+                                        paramMask2 += paramM4.Replace("@", DataSetPanel.CommandValue(commandValues, pvl));
                                     else
-                                        paramMask2 += paramM3.Replace("@", pvl);
+                                        paramMask2 += paramM3.Replace("@", DataSetPanel.CommandValue(commandValues, pvl));
                                 }
                                 paramMask2 += paramMask1;
                                 break;
@@ -214,24 +215,24 @@ namespace Sage.UI.WorkingArea
                                         pvl = values[0];
                                         pvl = pvl.Replace("{", "");
                                         pvl = pvl.Replace("}", "");
-                                        paramM3 = paramMask.Substring(0, lastOfs) + pvl;
+                                        paramM3 = paramMask.Substring(0, lastOfs) + DataSetPanel.CommandValue(commandValues, pvl);
                                         paramM3 += paramMask.Substring(lastOfs + 1, firstOfs - lastOfs - 1);
-                                        pvl = values[1];
+                                        pvl = values[values.Length - 1];
                                         pvl = pvl.Replace("{", "");
                                         pvl = pvl.Replace("}", "");
-                                        paramM3 += pvl + paramMask.Substring(firstOfs + 1);
+                                        paramM3 += DataSetPanel.CommandValue(commandValues, pvl) + paramMask.Substring(firstOfs + 1);
                                     }
                                 paramMask2 = paramM3;
                                 break;
                             // parametro individual
                             default:
                                 param.Multiplicity = DataSetParameter.ParameterMultiplicity.unique;
-                                paramMask2 = paramMask2.Replace("@",paramVal);
+                                paramMask2 = paramMask2.Replace("@", DataSetPanel.CommandValue(commandValues, paramVal));
                                 break;
                         }
                     }
                     ((DataSetPanel)panel).Parameters.Add(param);                    
-                    Expr = Expr.Replace(paramNameOld, paramMask2);
+                    Expr = System.Text.RegularExpressions.Regex.Replace(Expr, System.Text.RegularExpressions.Regex.Escape(paramNameOld) + @"(?!\w)", match => paramMask2);
                 }
             }                   
             finalConfigurationCmd.Attributes["Expression"].Value = Expr;                        

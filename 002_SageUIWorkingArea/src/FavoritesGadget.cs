@@ -240,10 +240,11 @@ namespace Sage.UI.WorkingArea
             XmlNode favoritesSection = _Panel.FavoritesConfiguration;
             if (favoritesSection != null)
             {
-                // Every child node must carry Text, Image and Command attributes, which are passed
-                // in that order.
+                // Every child element must carry Text, Image and Command attributes, which are
+                // passed in that order; comments are passed over.
                 foreach (XmlNode favorite in favoritesSection.ChildNodes)
-                    _Panel.LoadFavorite(favorite.Attributes["Text"].Value, favorite.Attributes["Image"].Value, favorite.Attributes["Command"].Value);
+                    if (favorite is XmlElement)
+                        _Panel.LoadFavorite(favorite.Attributes["Text"].Value, favorite.Attributes["Image"].Value, favorite.Attributes["Command"].Value);
 
                 // The view style defaults to "large" without a ViewIcon attribute and is applied
                 // only when a favourites section exists.

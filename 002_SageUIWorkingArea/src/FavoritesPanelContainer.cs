@@ -188,13 +188,12 @@ namespace Sage.UI.WorkingArea
                     command = FILEDROP + command;
                 }
 
-                // When no image was added, Count - 1 is the index of the last image already in the
-                // list, or -1 for an empty list. For example, with three images loaded and a
-                // missing image file, the new item shows image 2.
+                // An item whose image was added shows it, the last in the list; one without an
+                // image shows none (-1).
                 if (im != null)
                     imageList.Images.Add(im, Color.FromArgb(255, 0, 255));
 
-                ListViewItem content = new ListViewItem(text, imageList.Images.Count - 1);
+                ListViewItem content = new ListViewItem(text, im != null ? imageList.Images.Count - 1 : -1);
                 // Tag feeds both the double click and the save; ToolTipText keeps the image file
                 // name so SaveFavoritesToXML can write it back unchanged.
                 content.Tag = command;
@@ -584,10 +583,9 @@ namespace Sage.UI.WorkingArea
                     // BeginUpdate and EndUpdate make the move redraw once.
                     FavoritesListView.BeginUpdate();
                     ListViewItem item = (ListViewItem)e.Data.GetData("System.Windows.Forms.ListViewItem");
-                    // e.X and e.Y are screen coordinates. The control's and list view's locations
-                    // plus the fixed 40 and 75 are subtracted to get the item's new position. For
-                    // example, a drop at (300,200) with both locations at (0,0) gives (260,125).
-                    System.Drawing.Point p = new System.Drawing.Point(e.X - (this.Location.X + FavoritesListView.Location.X + 40), e.Y - (this.Location.Y + FavoritesListView.Location.Y + 75));
+                    // e.X and e.Y are screen coordinates, turned into the list view's own to get the
+                    // item's new position.
+                    System.Drawing.Point p = FavoritesListView.PointToClient(new System.Drawing.Point(e.X, e.Y));
                     SendMessage(FavoritesListView.Handle, LVM_SETITEMPOSITION32, item.Index, ref p);
                     FavoritesListView.EndUpdate();
                     SaveFavoritesToXML();

@@ -183,7 +183,7 @@ namespace Sage.UI.WorkingArea
         private Stream ReloadFeedFromTheWeb()
         {
             // Create a request for the URL. 
-            string url = _Panel.Country != "" ? _FeedUris[_Panel.Country] : _FeedUris["PRT"];
+            string url = _FeedUris.ContainsKey(_Panel.Country) ? _FeedUris[_Panel.Country] : _FeedUris["PRT"];
 
             if (_Panel.FeedFilter != null)
                 url += (url.Contains("?") ? "&" : "?") + "tag=" + _Panel.FeedFilter;
@@ -210,7 +210,8 @@ namespace Sage.UI.WorkingArea
 
         public void LoadingCompleted()
         {
-            _LoadFeedThread.Abort();
+            // After NavigateError the thread is already cleared.
+            if (_LoadFeedThread != null) _LoadFeedThread.Abort();
             _LoadFeedThread = null;
 
             if (EndBackgroundLoad != null)

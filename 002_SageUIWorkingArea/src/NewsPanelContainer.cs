@@ -83,8 +83,8 @@ namespace Sage.UI.WorkingArea
         public event OnNavigateError NavigateError;
 
         /// <summary>
-        /// Both load methods set this flag and the next Navigating event clears it, so one
-        /// navigation is let through per load.
+        /// Both load methods set this flag and DocumentCompleted clears it, so the navigations of
+        /// one load, those of its frames too, are let through.
         /// </summary>
         private bool _LoadingNews = false;
 
@@ -106,7 +106,7 @@ namespace Sage.UI.WorkingArea
             WebBrowserNavigatingEventArgs e)
         {
             if (!_LoadingNews) 
-            {                 e.Cancel = true;                 if (!e.Url.IsFile && IsWebLink(e.Url))  System.Diagnostics.Process.Start(e.Url.AbsoluteUri);             }             _LoadingNews = false;
+            {                 e.Cancel = true;                 if (!e.Url.IsFile && IsWebLink(e.Url))  System.Diagnostics.Process.Start(e.Url.AbsoluteUri);             }
         }
 
         private static bool IsWebLink(Uri url)
@@ -117,6 +117,7 @@ namespace Sage.UI.WorkingArea
 
         private void FeedBrowser_DocumentCompleted(object sender, WebBrowserDocumentCompletedEventArgs e)
         {
+            _LoadingNews = false;
             if (LoadingCompleted != null) 
             {
                 LoadingCompleted();

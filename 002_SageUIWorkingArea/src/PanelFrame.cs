@@ -163,6 +163,7 @@ namespace Sage.UI.WorkingArea
 				{
 					components.Dispose();
 				}
+				ImageAnimator.StopAnimate(Spin, new EventHandler(this.OnFrameChanged));
 			}
 			base.Dispose( disposing );
 		}
@@ -459,9 +460,11 @@ namespace Sage.UI.WorkingArea
                     // Builds the icon text from the inner chain: first inner message, a newline,
                     // the second inner message, then the third in parentheses if it exists, giving
                     // "A\nB (C)".
-                    errordescr = error.InnerException.Message;
-                    errordescr += "\n" + error.InnerException.InnerException.Message;
-                    if (error.InnerException.InnerException.InnerException != null)
+                    // An exception with a shorter chain gives just the messages it has.
+                    errordescr = error.InnerException != null ? error.InnerException.Message : "";
+                    if (error.InnerException != null && error.InnerException.InnerException != null)
+                        errordescr += "\n" + error.InnerException.InnerException.Message;
+                    if (error.InnerException != null && error.InnerException.InnerException != null && error.InnerException.InnerException.InnerException != null)
                         errordescr += " (" + error.InnerException.InnerException.InnerException.Message + ")";
 
                     // The grey strip marks the error state until HideLoadingProgress resets it.
@@ -611,6 +614,7 @@ namespace Sage.UI.WorkingArea
                 {
                     _Loading = false;
                     _SpinningThread.Abort();
+                    ImageAnimator.StopAnimate(Spin, new EventHandler(this.OnFrameChanged));
 
                     NonClientArea.BackColor = Color.White;
 
@@ -686,6 +690,9 @@ namespace Sage.UI.WorkingArea
             b.InterpolationColors = BorderGradientBlend;
 
             g.FillPath(b, border);
+            b.Dispose();
+            gp.Dispose();
+            border.Dispose();
 
             if (_Loading)
             {
@@ -696,7 +703,8 @@ namespace Sage.UI.WorkingArea
 
                 try
                 {
-                    LoadingProgress.CreateGraphics().DrawImage(Spin, new Point(0,0));
+                    using (Graphics progress = LoadingProgress.CreateGraphics())
+                        progress.DrawImage(Spin, new Point(0,0));
                 }
                 catch (Exception)
                 {

@@ -80,6 +80,14 @@ namespace Sage.UI.WorkingArea
         /// </summary>
         private void OkButton_Click(object sender, EventArgs e)
         {
+            // Enter reaches OK without leaving the box being typed in, so the boxes are validated
+            // here; a refused value keeps the dialog open and saves nothing.
+            if (!this.ValidateChildren())
+            {
+                this.DialogResult = DialogResult.None;
+                return;
+            }
+
             // Update the name
             _Node.SelectSingleNode("General").Attributes["Name"].Value = this.Title;
 

@@ -557,6 +557,7 @@ namespace Sage.UI.WorkingArea
             {
                 item.DrawItem(g);
             }
+            framePen.Dispose();
         }
 
         private void PaintConnections(Graphics g)
@@ -601,6 +602,7 @@ namespace Sage.UI.WorkingArea
             {
                 g.DrawLine(linePen, StartItem.RightConnector, EndItem.LeftConnector);
             }
+            linePen.Dispose();
         }
         #endregion
 

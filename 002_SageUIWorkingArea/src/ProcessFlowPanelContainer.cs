@@ -71,7 +71,12 @@ namespace Sage.UI.WorkingArea
                 _GradientBottom = System.Drawing.Color.FromArgb(Shell.Context.ApplicationInfo.GradientBottomPanel);
             }
 
-            _BackgroundBrush = new LinearGradientBrush(new Point(0, 0),
+            // The previous brush is released, and a container with no height has none.
+            if (_BackgroundBrush != null)
+                _BackgroundBrush.Dispose();
+            _BackgroundBrush = null;
+            if (this.Size.Height > 0)
+                _BackgroundBrush = new LinearGradientBrush(new Point(0, 0),
                                  new Point(0, this.Size.Height),
                                  _GradientTop, _GradientBottom);
         }
@@ -94,6 +99,8 @@ namespace Sage.UI.WorkingArea
             {
                 components.Dispose();
             }
+            if (disposing && _BackgroundBrush != null)
+                _BackgroundBrush.Dispose();
             base.Dispose(disposing);
         }
 

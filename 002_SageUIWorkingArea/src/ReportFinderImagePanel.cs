@@ -136,8 +136,13 @@ namespace Sage.UI.WorkingArea
             }
 
             // The gradient runs from the top edge down to the current height, which is why it is
-            // rebuilt on every resize.
-            _BackgroundBrush = new System.Drawing.Drawing2D.LinearGradientBrush(new Point(0, 0), new Point(0, this.Size.Height), _GradientTop, _GradientBottom);
+            // rebuilt on every resize. The previous brush is released, and a control with no
+            // height, such as a minimized one, has none.
+            if (_BackgroundBrush != null)
+                _BackgroundBrush.Dispose();
+            _BackgroundBrush = null;
+            if (this.Size.Height > 0)
+                _BackgroundBrush = new System.Drawing.Drawing2D.LinearGradientBrush(new Point(0, 0), new Point(0, this.Size.Height), _GradientTop, _GradientBottom);
 
             base.OnResize(e);
         }
@@ -223,14 +228,16 @@ namespace Sage.UI.WorkingArea
 		/// </summary>
 		protected override void Dispose( bool disposing )
 		{
-			// Only the designer's components container is released here; the base call handles the
-			// control itself.
+			// The designer's components container and the background brush are released here; the
+			// base call handles the control itself.
 			if ( disposing )
 			{
 				if (components != null)
 				{
 					components.Dispose();
 				}
+				if (_BackgroundBrush != null)
+					_BackgroundBrush.Dispose();
 			}
 			base.Dispose( disposing );
 		}

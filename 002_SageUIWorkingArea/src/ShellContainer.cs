@@ -81,10 +81,12 @@ namespace Sage.UI.WorkingArea
 
         internal void DoExecute(string linkCaption, string commandId, string commandData)
         {
-            // BeginInvoke runs the handlers on a thread-pool thread, so this returns before the
+            // BeginInvoke runs each handler on a thread-pool thread, so this returns before the
             // host has handled the command, and handlers must marshal any UI work back to the
-            // control's thread.
-            if (this.Execute != null) Execute.BeginInvoke(linkCaption, commandId, commandData, null, null);
+            // control's thread. Each call is ended; as before, a handler's exception goes no further.
+            if (this.Execute != null)
+                foreach (OnExecute handler in Execute.GetInvocationList())
+                    handler.BeginInvoke(linkCaption, commandId, commandData, result => { try { handler.EndInvoke(result); } catch (Exception) { } }, null);
         }
         internal void DoRequestConfiguration(out string workingAreaConfiguration)
         {

@@ -65,6 +65,10 @@ namespace Sage.UI.WorkingArea
             {
                 _Panel.LoadSite(_Panel.SiteUrl);
             }
+            catch (ThreadAbortException)
+            {
+                // An aborted load leaves the error of the current cycle alone.
+            }
             catch (Exception ex)
             {
                 // The localized message is followed directly by the site URL with no separator,
@@ -94,8 +98,8 @@ namespace Sage.UI.WorkingArea
         public void LoadingCompleted()
         {
             // Clearing the field after the abort lets a later RefreshContent see that no cycle is
-            // open.
-            _LoadSiteThread.Abort();
+            // open; after NavigateError it is already clear.
+            if (_LoadSiteThread != null) _LoadSiteThread.Abort();
             _LoadSiteThread = null;
 
             if (EndBackgroundLoad != null)

@@ -441,7 +441,8 @@ namespace Sage.UI.WorkingArea
 
             _Context.PathInfo.BaseFilesPath = Path.GetFullPath(_Context.PathInfo.BaseFilesPath);
             _Context.PathInfo.CustomFilesPath = Path.GetFullPath(_Context.PathInfo.CustomFilesPath);
-            _Context.PathInfo.ImageFilesPath = Path.GetFullPath(_Context.PathInfo.ImageFilesPath);
+            if (_Context.PathInfo.ImageFilesPath != "")
+                _Context.PathInfo.ImageFilesPath = Path.GetFullPath(_Context.PathInfo.ImageFilesPath);
             if (_Context.CompanyInfo.DatabaseFilesPath != "")
                 _Context.CompanyInfo.DatabaseFilesPath = Path.GetFullPath(_Context.CompanyInfo.DatabaseFilesPath);
         }
@@ -942,6 +943,9 @@ namespace Sage.UI.WorkingArea
             string TmpFileName = Path.GetTempFileName();
             myImage.Save(TmpFileName,
             System.Drawing.Imaging.ImageFormat.Jpeg);
+            memoryGraphic.Dispose();
+            myGraphics.Dispose();
+            myImage.Dispose();
             FileStream MyFileStream = new FileStream(TmpFileName,
             System.IO.FileMode.Open, System.IO.FileAccess.Read);
             StartPrint(PanelContainer, MyFileStream, "Image");
@@ -992,6 +996,7 @@ namespace Sage.UI.WorkingArea
             e.Graphics.DrawImage(imageToPrint, destinationRectangle,
             0, 0, imageToPrint.Width, imageToPrint.Height,
             GraphicsUnit.Pixel);
+            imageToPrint.Dispose();
         }
         #endregion
         #region PInvoke
