@@ -441,8 +441,7 @@ namespace Sage.UI.WorkingArea
 
             _Context.PathInfo.BaseFilesPath = Path.GetFullPath(_Context.PathInfo.BaseFilesPath);
             _Context.PathInfo.CustomFilesPath = Path.GetFullPath(_Context.PathInfo.CustomFilesPath);
-            if (_Context.PathInfo.ImageFilesPath != "")
-                _Context.PathInfo.ImageFilesPath = Path.GetFullPath(_Context.PathInfo.ImageFilesPath);
+            _Context.PathInfo.ImageFilesPath = Path.GetFullPath(_Context.PathInfo.ImageFilesPath);
             if (_Context.CompanyInfo.DatabaseFilesPath != "")
                 _Context.CompanyInfo.DatabaseFilesPath = Path.GetFullPath(_Context.CompanyInfo.DatabaseFilesPath);
         }

@@ -35,13 +35,13 @@ namespace SageUIWorkingArea.Tests
                 Assert.Contains("<Parameter Name=\"MinBalance\" Value=\"0\" />", Saved(area));
                 Assert.NotNull(area.Shell._Page.Workspace.GetPanel("Saldos"));
 
-                builder.PanelName("Default", "Saldos", "Clientes devedores", true);
+                builder.PanelName("Default", "Saldos", "Clientes d'Ouro", true);
                 Assert.Null(area.Shell._Page.Workspace.GetPanel("Saldos"));
-                Assert.NotNull(area.Shell._Page.Workspace.GetPanel("Clientes devedores"));
+                Assert.NotNull(area.Shell._Page.Workspace.GetPanel("Clientes d'Ouro"));
 
-                builder.PanelParameter("Default", "Clientes devedores", "MinBalance", "1000", true);
+                builder.PanelParameter("Default", "Clientes d'Ouro", "MinBalance", "1000", true);
                 Assert.Contains("<Parameter Name=\"MinBalance\" Value=\"1000\" />", Saved(area));
-                Assert.Equal("1000", ((dynamic)area.Shell._Page.Workspace.GetPanel("Clientes devedores")).Parameters[0].Value);
+                Assert.Equal("1000", ((dynamic)area.Shell._Page.Workspace.GetPanel("Clientes d'Ouro")).Parameters[0].Value);
 
                 builder.DeletePanel("Default", "Empresa", true);
                 Assert.DoesNotContain("CompanyCard", Saved(area));

@@ -29,10 +29,20 @@ namespace SageUIWorkingArea.Tests
             Assert.Contains("CLIENTE", customers);
             Assert.NotEqual(invoicing, customers);
             Assert.Contains("DATEADD('m', -@1", (string)Call("GetConsulta", "ResumenFacturacion", "1#seis#@#unique"));
+            string suppliers = (string)Call("GetConsulta", "UltimosProveedoresComprados", "1#6#@#unique");
+            string rectified = suppliers.Substring(suppliers.IndexOf("FACPROT.CSERIE = 'R' AND"));
+            Assert.Matches(@"^FACPROT.CSERIE = 'R' AND\s+LEFT\(.*?, 8 \)\s+NOT IN \(", rectified);
+            Assert.Contains("IIF(FACPROT.CSERIE = 'C' AND FACPROT.NTOTNETOD > 0, -1, 1 )", (string)Call("GetConsulta", "ResumenComprasAlmacen", "1#6#@#unique"));
         }
 
-        [Fact]
-        public void MonthlySummaryGetsARowForEveryMonthOfTheWindow()
+        /// <summary>
+        /// Three months back, and 23, which reach two calendar years back in every month but
+        /// December.
+        /// </summary>
+        [Theory]
+        [InlineData(3)]
+        [InlineData(23)]
+        public void MonthlySummaryGetsARowForEveryMonthOfTheWindow(int months)
         {
             DateTime today = DateTime.Today;
             DataSet data = new DataSet();
@@ -42,21 +52,21 @@ namespace SageUIWorkingArea.Tests
             table.Columns.Add("MESLETRA", typeof(string));
             table.Columns.Add("TOTAL", typeof(double));
             table.Rows.Add(today.Year.ToString(), today.Month, "Actual", 100.0);
-            object[] args = { data, "ResumenFacturacion", "1#3#@#unique" };
+            object[] args = { data, "ResumenFacturacion", "1#" + months + "#@#unique" };
 
             Call("GetDataSetConsulta", args);
 
             DataTable filled = ((DataSet)args[0]).Tables[0];
-            Assert.Equal(4, filled.Rows.Count);
-            for (int back = 3; back >= 0; back--)
+            Assert.Equal(months + 1, filled.Rows.Count);
+            for (int back = months; back >= 0; back--)
             {
                 DateTime month = today.AddMonths(-back);
-                DataRow row = filled.Rows[3 - back];
+                DataRow row = filled.Rows[months - back];
                 Assert.Equal(month.Year.ToString(), row["AGNO"]);
                 Assert.Equal(month.Month, row["MES"]);
                 Assert.Equal(back == 0 ? 100.0 : 0.0, row["TOTAL"]);
             }
-            Assert.Equal("Actual", filled.Rows[3]["MESLETRA"]);
+            Assert.Equal("Actual", filled.Rows[months]["MESLETRA"]);
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Data.Odbc;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -92,6 +93,57 @@ namespace SageUIWorkingArea.Tests
         }
 
         [Fact]
+        public void ParameterValuesReachTheQueryAsValues()
+        {
+            using (TestArea area = new TestArea())
+            {
+                ShellTests.WritePage(area, "Saldos|DataSetGadget|CustomerBalances");
+                area.Edit(Templates, "WHERE saldo &gt;= @MinBalance ORDER BY", "WHERE @Saldo AND nome &lt;&gt; @SaldoNome ORDER BY");
+                area.Edit(Templates, "<Parameter Name=\"MinBalance\" Title=\"Saldo mínimo\" ValueType=\"System.Integer\" ValueMultiplicity=\"unique\" Size=\"10\" Expression=\"@\" />",
+                    "<Parameter Name=\"Saldo\" Title=\"Saldo\" ValueType=\"System.String\" ValueMultiplicity=\"range\" Size=\"20\" Expression=\"saldo &gt;= @ AND saldo &lt;= @\" />"
+                    + "<Parameter Name=\"SaldoNome\" Title=\"Excepto\" ValueType=\"System.String\" ValueMultiplicity=\"unique\" Size=\"40\" Expression=\"'@'\" />");
+                area.Edit("ERP.WorkingAreaShell.xml", "</Accesses>", "</Accesses><Parameters><Parameter Name=\"Saldo\" Value=\"830\" /><Parameter Name=\"SaldoNome\" Value=\"D'Ávila\" /></Parameters>");
+                area.Run("Default");
+
+                Assert.DoesNotContain("Gama Servi&#231;os", Page(area, "Saldos", "Beta Com&#233;rcio"));
+                Assert.Equal("", area.PanelError("Saldos"));
+            }
+        }
+
+        [Fact]
+        public void RangeFilterWithOneValueTakesItForBothEnds()
+        {
+            using (TestArea area = new TestArea())
+            {
+                ShellTests.WritePage(area, "Saldos|DataSetGadget|CustomerBalances");
+                area.Edit(Templates, "WHERE saldo &gt;= @MinBalance ORDER BY", "WHERE @MinBalance ORDER BY");
+                area.Edit(Templates, "ValueMultiplicity=\"unique\" Size=\"10\" Expression=\"@\"", "ValueMultiplicity=\"range\" Size=\"20\" Expression=\"saldo &gt;= @ AND saldo &lt;= @\"");
+                area.Edit("ERP.WorkingAreaShell.xml", "</Accesses>", "</Accesses><Parameters><Parameter Name=\"MinBalance\" Value=\"0,1000000\" /></Parameters>");
+                area.Run("Default");
+                Page(area, "Saldos", "Gama Servi&#231;os");
+
+                Filter(area, "Saldos", "830");
+
+                Assert.True(TestArea.WaitFor(() => !Browser(area, "Saldos").DocumentText.Contains("Gama Servi&#231;os")));
+                Page(area, "Saldos", "Beta Com&#233;rcio");
+            }
+        }
+
+        [Fact]
+        public void ChartColorsListedTwiceAreDrawnOnce()
+        {
+            DataSetGadget gadget = new DataSetGadget();
+            typeof(DataSetGadget).GetField("_ColorsLegend", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(gadget, new[] { "FF0000", "FF0000" });
+            typeof(DataSetGadget).GetField("_Colors", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(gadget, true);
+            string colors = null;
+            System.Threading.Thread draw = new System.Threading.Thread(() => colors = (string)typeof(DataSetGadget).GetMethod("GetRandomColorList", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(gadget, null)) { IsBackground = true };
+            draw.Start();
+
+            Assert.True(draw.Join(5000));
+            Assert.Equal("#FF0000", colors);
+        }
+
+        [Fact]
         public void ChartPanelPassesItsDataAndSettingsToThePage()
         {
             using (TestArea area = new TestArea())
@@ -124,6 +176,18 @@ namespace SageUIWorkingArea.Tests
                 panel.LoadGauge(file);
                 using (Bitmap image = new Bitmap(file))
                     Assert.Equal(Panel(area, "Objectivo").Container.Width - 20, image.Width);
+
+                CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("en-US");
+                try
+                {
+                    area.Run("Default");
+                    Page(area, "Objectivo", "<img id=\"gauge\" src=\"file://");
+                    Assert.Equal(99921.55f, (float)((dynamic)Panel(area, "Objectivo")).ValueGauge);
+                }
+                finally
+                {
+                    CultureInfo.DefaultThreadCurrentCulture = null;
+                }
             }
         }
 
@@ -160,6 +224,12 @@ namespace SageUIWorkingArea.Tests
                 new OdbcCommand("INSERT INTO clientes VALUES ('C005', 'Epsilon Novo, Lda.', 2000)", erp).ExecuteNonQuery();
                 try
                 {
+                    Cache cache = ((DataSetGadget)Panel(area, "Saldos").Gadget).Cache;
+                    Cache.OnRefresh failing = delegate { throw new InvalidOperationException(); };
+                    cache.Refresh += failing;
+                    Assert.Throws<InvalidOperationException>(() => cache.DoRefresh(true));
+                    cache.Refresh -= failing;
+
                     area.Container.Shell.RefreshPanel("Saldos");
 
                     string page = Page(area, "Saldos", "Epsilon Novo");
@@ -186,6 +256,9 @@ namespace SageUIWorkingArea.Tests
                 Assert.True(TestArea.WaitFor(() => area.PanelError("Vendas") != ""));
                 Assert.True(((Label)TestArea.Field(Panel(area, "Vendas").Frame, "ErrorDescription")).Visible);
                 Assert.Contains("no_such_table", area.PanelError("Vendas"));
+
+                ((PanelFrame)Panel(area, "Vendas").Frame).SetErrorInfo(new Exception("Sem ligação"));
+                Assert.Equal("Sem ligação", ((Label)TestArea.Field(Panel(area, "Vendas").Frame, "ErrorDescription")).Text);
             }
         }
     }

@@ -53,6 +53,7 @@ namespace SageUIWorkingArea.Tests
         {
             using (TestArea area = new TestArea())
             {
+                area.Edit("ERP.WorkingAreaShell.xml", "<FavoriteItem Text=\"Facturas\"", "<!-- vendas --><FavoriteItem Text=\"Facturas\"");
                 area.Run("Default");
                 ListView list = List(area);
                 Assert.Equal(new[] { "Clientes", "Facturas", "Balancete" }, list.Items.Cast<ListViewItem>().Select(i => i.Text));

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -134,6 +135,12 @@ namespace SageUIWorkingArea.Tests
 
                 Assert.True(TestArea.WaitFor(() => Browser(area, "Página web", "WebBrowser").Url != null));
                 Assert.Equal("http://127.0.0.1:8765/site.htm", Browser(area, "Página web", "WebBrowser").Url.ToString());
+
+                WebGadget gadget = (WebGadget)area.Shell._Page.Workspace.GetPanel("Página web").Gadget;
+                typeof(WebGadget).GetMethod("RefreshContent", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(gadget, null);
+                gadget.NavigateError("404");
+
+                Assert.True(TestArea.WaitFor(() => area.PanelError("Página web").Contains("Status Code: 404")));
             }
         }
 
@@ -143,11 +150,14 @@ namespace SageUIWorkingArea.Tests
             using (TestArea area = new TestArea())
             {
                 area.Run("Default");
+                string second = null;
+                area.Container.Execute += (caption, commandId, commandData) => second = commandData;
                 WebBrowser header = (WebBrowser)TestArea.Field(area.Container, "NonClientContent");
                 Assert.True(TestArea.WaitFor(() => header.DocumentText.Contains("class=\"link\" href=\"sage://WorkingArea.Refresh/\"")));
 
                 header.Navigate("sage://WorkingArea.Refresh/");
                 Assert.True(TestArea.WaitFor(() => area.HostOutput.Contains(TestArea.Executed("", "", "WorkingArea.Refresh"))));
+                Assert.True(TestArea.WaitFor(() => second == "WorkingArea.Refresh"));
 
                 area.Container.Shell.EnableLink("WorkingArea.Refresh", false);
                 Assert.True(TestArea.WaitFor(() => header.DocumentText.Contains("class=\"link disabled\" href=\"sage://WorkingArea.Refresh/\"")));
