@@ -58,8 +58,9 @@ namespace Sage.UI.WorkingArea
         public Cache(IWorkingAreaPanel panel, string updateFrequency, Boolean encrypted)
         {
             // The cache name is based on the feed filter for news panels and on the dataset
-            // command for dataset panels, falling back to the panel name. Any error while reading
-            // these is ignored and leaves panel.Name.
+            // command with its parameter values (which the command holds as markers) for dataset
+            // panels, falling back to the panel name. Any error while reading these is ignored and
+            // leaves panel.Name.
             String name = panel.Name;
 
             try
@@ -68,7 +69,7 @@ namespace Sage.UI.WorkingArea
                     name = ((NewsPanel)panel).FeedFilter;
                 else if (panel is DataSetPanel)
                 {
-                    name = ((DataSetGadget)((DataSetPanel)panel).Gadget).DataSetCommand;
+                    name = ((DataSetGadget)((DataSetPanel)panel).Gadget).DataSetCommand + string.Join("\n", ((DataSetPanel)panel).CommandValues);
 
                     if (name == "")
                         name = panel.Name;

@@ -211,6 +211,28 @@ namespace SageUIWorkingArea.Tests
         }
 
         [Fact]
+        public void PanelsOfOneTemplateKeepTheirOwnCachedRows()
+        {
+            using (TestArea area = new TestArea())
+            {
+                ShellTests.WritePage(area, "Saldos|DataSetGadget|CustomerBalances", "Devedores|DataSetGadget|CustomerBalances");
+                area.Edit("ERP.WorkingAreaShell.xml", "</Accesses>", "</Accesses><Parameters><Parameter Name=\"MinBalance\" Value=\"0\" /></Parameters>");
+                string file = area.WorkingAreaFile("ERP.WorkingAreaShell.xml"), xml = File.ReadAllText(file);
+                File.WriteAllText(file, xml.Insert(xml.LastIndexOf("Value=\"0\"") + 7, "100"));
+                area.Run("Default");
+                Page(area, "Saldos", "Beta Com&#233;rcio");
+                Assert.DoesNotContain("Beta Com&#233;rcio", Page(area, "Devedores", "Gama Servi&#231;os"));
+
+                string settings = Path.Combine(area.Folder, "Host.settings.xml");
+                File.WriteAllText(settings, File.ReadAllText(settings).Replace("Port=55432", "Port=1"));
+                area.Run("Default");
+
+                Page(area, "Saldos", "Beta Com&#233;rcio");
+                Assert.DoesNotContain("Beta Com&#233;rcio", Page(area, "Devedores", "Gama Servi&#231;os"));
+            }
+        }
+
+        [Fact]
         public void RefreshPanelByNameRequeriesTheSourceWithThePanelsParameters()
         {
             using (TestArea area = new TestArea())
