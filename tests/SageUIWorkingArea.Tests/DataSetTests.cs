@@ -246,11 +246,10 @@ namespace SageUIWorkingArea.Tests
                 new OdbcCommand("INSERT INTO clientes VALUES ('C005', 'Epsilon Novo, Lda.', 2000)", erp).ExecuteNonQuery();
                 try
                 {
-                    Cache cache = ((DataSetGadget)Panel(area, "Saldos").Gadget).Cache;
-                    Cache.OnRefresh failing = delegate { throw new InvalidOperationException(); };
-                    cache.Refresh += failing;
-                    Assert.Throws<InvalidOperationException>(() => cache.DoRefresh(true));
-                    cache.Refresh -= failing;
+                    Cache failing = new Cache(Panel(area, "Saldos"), "1h", true);
+                    failing.Refresh += delegate { throw new InvalidOperationException(); };
+                    Assert.Throws<InvalidOperationException>(() => failing.DoRefresh(true));
+                    Assert.Throws<InvalidOperationException>(() => failing.DoRefresh(true));
 
                     area.Container.Shell.RefreshPanel("Saldos");
 
