@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using System.Xml;
 using Sage.UI.WorkingArea;
 using Xunit;
 
@@ -73,6 +74,128 @@ namespace SageUIWorkingArea.Tests
                 string saved = Saved(area);
                 Assert.True(saved.IndexOf("Favoritos") < saved.IndexOf("Empresa"));
                 Assert.Equal(new System.Drawing.Point(1, 1), area.Shell._Page.Workspace.GetPanel("Favoritos").MatrixPosition);
+            }
+        }
+
+        [Fact]
+        public void SelectingAPanelThatDidNotFitThePreviewLeavesTheDialogOpen()
+        {
+            using (TestArea area = new TestArea())
+            {
+                ShellTests.AddWideCompanyCard(area);
+                ShellTests.WritePage(area, "Empresa|CompanyInfoGadget|CompanyCard", "Largo|CompanyInfoGadget|Wide");
+                area.Run("Default");
+                bool selected = false;
+                Timer driver = new Timer { Interval = 100 };
+                driver.Tick += delegate
+                {
+                    CustomizeTheme dialog = Application.OpenForms.OfType<CustomizeTheme>().FirstOrDefault();
+                    if (dialog == null) return;
+                    driver.Stop();
+                    dialog.listTreeView.SelectedNode = dialog.listTreeView.Nodes[1];
+                    selected = dialog.Visible;
+                    dialog.DialogResult = DialogResult.Cancel;
+                };
+                driver.Start();
+
+                area.Container.Shell.ContextBuilder.Edit("Default");
+
+                Assert.True(selected);
+            }
+        }
+
+        [Fact]
+        public void AddDialogBuildsTheParametersAndBackWaitsForNext()
+        {
+            using (TestArea area = new TestArea())
+            {
+                ShellTests.WritePage(area, "Empresa|CompanyInfoGadget|CompanyCard");
+                area.Edit(Path.Combine("DataSetGadget", "ERP.DataSetGadget.xml"), "Title=\"Saldo mínimo\" ValueType=\"System.Integer\" ValueMultiplicity=\"unique\"",
+                    "Title=\"Saldo, mínimo\" ValueType=\"System.Integer\" ValueMultiplicity=\"multiple\"");
+                area.Run("Default");
+                string label = null;
+                bool okAfterBack = true;
+                Timer add = new Timer { Interval = 100 }, driver = new Timer { Interval = 100 };
+                add.Tick += delegate
+                {
+                    AvailablePanels panels = Application.OpenForms.OfType<AvailablePanels>().FirstOrDefault();
+                    if (panels == null) return;
+                    add.Stop();
+                    TreeNode indicators = panels.listTreeView.Nodes["Indicadores"];
+                    panels.listTreeView.SelectedNode = indicators.Nodes["CustomerBalances"];
+                    ((Button)TestArea.Field(panels, "nextButton")).PerformClick();
+                    label = ((Control)TestArea.Field(panels, "parametersPanel")).Controls.OfType<Label>().Single().Text;
+                    panels.ValidateChildren();
+                    ((Button)TestArea.Field(panels, "previousButton")).PerformClick();
+                    panels.listTreeView.SelectedNode = indicators.Nodes["MonthlySales"];
+                    okAfterBack = ((Button)TestArea.Field(panels, "OkButton")).Enabled;
+                    panels.DialogResult = DialogResult.Cancel;
+                };
+                driver.Tick += delegate
+                {
+                    CustomizeTheme dialog = Application.OpenForms.OfType<CustomizeTheme>().FirstOrDefault();
+                    if (dialog == null) return;
+                    driver.Stop();
+                    add.Start();
+                    ((Button)TestArea.Field(dialog, "addButton")).PerformClick();
+                    dialog.DialogResult = DialogResult.Cancel;
+                };
+                driver.Start();
+
+                area.Container.Shell.ContextBuilder.Edit("Default");
+
+                Assert.Equal("Saldo, mínimo", label);
+                Assert.False(okAfterBack);
+            }
+        }
+
+        [Fact]
+        public void PropertiesOkRefusesAValueThatIsNotANumber()
+        {
+            using (TestArea area = new TestArea())
+            {
+                ShellTests.WritePage(area, "Saldos|DataSetGadget|CustomerBalances");
+                area.Edit("ERP.WorkingAreaShell.xml", "</Accesses>", "</Accesses><Parameters><Parameter Name=\"MinBalance\" Value=\"0\" /></Parameters>");
+                area.Run("Default");
+                bool warned = false, stayed = false;
+                XmlNode panel = null;
+                Timer warning = new Timer { Interval = 100 }, properties = new Timer { Interval = 100 }, driver = new Timer { Interval = 100 };
+                warning.Tick += delegate
+                {
+                    Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name.Contains("MessageBox"));
+                    if (box == null) return;
+                    warning.Stop();
+                    warned = true;
+                    box.DialogResult = DialogResult.OK;
+                };
+                properties.Tick += delegate
+                {
+                    PanelProperties dialog = Application.OpenForms.OfType<PanelProperties>().FirstOrDefault();
+                    if (dialog == null) return;
+                    properties.Stop();
+                    warning.Start();
+                    ((Control)TestArea.Field(dialog, "parametersPanel")).Controls.OfType<TextBox>().Single().Text = "12a";
+                    ((Button)TestArea.Field(dialog, "OkButton")).PerformClick();
+                    stayed = dialog.Visible;
+                    dialog.DialogResult = DialogResult.Cancel;
+                };
+                driver.Tick += delegate
+                {
+                    CustomizeTheme dialog = Application.OpenForms.OfType<CustomizeTheme>().FirstOrDefault();
+                    if (dialog == null) return;
+                    driver.Stop();
+                    properties.Start();
+                    ((Button)TestArea.Field(dialog, "propertiesButton")).PerformClick();
+                    panel = dialog._Panels.Values.Single();
+                    dialog.DialogResult = DialogResult.Cancel;
+                };
+                driver.Start();
+
+                area.Container.Shell.ContextBuilder.Edit("Default");
+
+                Assert.True(warned);
+                Assert.True(stayed);
+                Assert.Equal("0", panel.SelectSingleNode("Parameters/Parameter").Attributes["Value"].Value);
             }
         }
 

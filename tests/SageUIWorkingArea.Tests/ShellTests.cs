@@ -48,6 +48,18 @@ namespace SageUIWorkingArea.Tests
             }
         }
 
+        /// <summary>
+        /// Adds the company card template "Wide", three columns wide, and lets the card grow in height.
+        /// </summary>
+        internal static void AddWideCompanyCard(TestArea area)
+        {
+            string company = area.WorkingAreaFile(Path.Combine("CompanyInfoGadget", "ERP.CompanyInfoGadget.xml"));
+            string card = File.ReadAllText(company).Replace("HeightCanGrow=\"false\"", "HeightCanGrow=\"true\"");
+            int start = card.IndexOf("<PanelTemplate "), end = card.IndexOf("</PanelTemplates>");
+            string wide = card.Substring(start, end - start).Replace("Id=\"CompanyCard\"", "Id=\"Wide\"").Replace("Width=\"1\"", "Width=\"3\"");
+            File.WriteAllText(company, card.Insert(end, wide));
+        }
+
         [Fact]
         public void GridPlacesGrowsAndRefusesPanels()
         {
@@ -55,11 +67,7 @@ namespace SageUIWorkingArea.Tests
             {
                 string favorites = area.WorkingAreaFile(Path.Combine("FavoritesGadget", "ERP.FavoritesGadget.xml"));
                 File.WriteAllText(favorites, File.ReadAllText(favorites).Replace("Height=\"1\" Width=\"1\"", "Height=\"2\" Width=\"1\""));
-                string company = area.WorkingAreaFile(Path.Combine("CompanyInfoGadget", "ERP.CompanyInfoGadget.xml"));
-                string card = File.ReadAllText(company).Replace("HeightCanGrow=\"false\"", "HeightCanGrow=\"true\"");
-                int start = card.IndexOf("<PanelTemplate "), end = card.IndexOf("</PanelTemplates>");
-                string wide = card.Substring(start, end - start).Replace("Id=\"CompanyCard\"", "Id=\"Wide\"").Replace("Width=\"1\"", "Width=\"3\"");
-                File.WriteAllText(company, card.Insert(end, wide));
+                AddWideCompanyCard(area);
                 WritePage(area, "Favoritos|FavoritesGadget|Favorites", "Empresa|CompanyInfoGadget|CompanyCard", "Largo|CompanyInfoGadget|Wide");
 
                 area.Run("Default");
