@@ -3,9 +3,10 @@
  * settings and sizing on to it, and forwards the container's loading-completed and execute
  * notifications to its own DataSetGadget. The frame's filter command opens a dialog built from the
  * parameter list. When the user confirms changed values, the parameters are substituted into the
- * stored base expression as markers of their values (CommandValues). The result is written into the Expression attribute of the
- * configuration's Command node, and then the gadget's cache is refreshed. AdditionalConfiguration,
- * Parameters and Expression must therefore be set before filtering.
+ * stored base expression as markers of their values (CommandValues). The result is written into
+ * the Expression attribute of the configuration's Command node, and then the gadget's cache is
+ * refreshed. AdditionalConfiguration, Parameters and Expression must therefore be set before
+ * filtering.
  */
 using System;
 using System.Web;

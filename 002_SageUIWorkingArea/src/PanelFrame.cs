@@ -463,9 +463,11 @@ namespace Sage.UI.WorkingArea
                     // An exception with a shorter chain gives just the messages it has.
                     errordescr = error.InnerException != null ? error.InnerException.Message : "";
                     if (error.InnerException != null && error.InnerException.InnerException != null)
+                    {
                         errordescr += "\n" + error.InnerException.InnerException.Message;
-                    if (error.InnerException != null && error.InnerException.InnerException != null && error.InnerException.InnerException.InnerException != null)
-                        errordescr += " (" + error.InnerException.InnerException.InnerException.Message + ")";
+                        if (error.InnerException.InnerException.InnerException != null)
+                            errordescr += " (" + error.InnerException.InnerException.InnerException.Message + ")";
+                    }
 
                     // The grey strip marks the error state until HideLoadingProgress resets it.
                     NonClientArea.BackColor = SystemColors.ButtonFace;
