@@ -2018,7 +2018,9 @@ namespace Sage.UI.WorkingArea
 
             // The upper bound of Next is exclusive, so every index from 0 to the last entry can be
             // drawn.
-            nColor = randomSeed.Next(0, nMax);
+            // Panels build their charts on their own threads and share the generator.
+            lock (randomSeed)
+                nColor = randomSeed.Next(0, nMax);
 
             return colorList[nColor];
         }

@@ -207,6 +207,7 @@ namespace Sage.UI.WorkingArea
                 if (bExecute)
                     RefreshData();
             }
+            DsFilter.Dispose();
         }
 
         /// <summary>

@@ -172,10 +172,11 @@ namespace Sage.UI.WorkingArea
         #region Dispose
         protected override void Dispose( bool disposing )
         {
-			_Shell.Dispose();
-
+			// The shell is released only on Dispose, not from the finalizer.
 			if( disposing)
             {
+                _Shell.Dispose();
+
                 if( components != null )
                     components.Dispose();
             }
