@@ -56,18 +56,13 @@ namespace SageUIWorkingArea.Tests
         {
             using (TestArea area = Start())
             {
-                Timer driver = new Timer { Interval = 100 };
-                driver.Tick += delegate
+                TestArea.WhenOpen("CustomizeTheme", dialog =>
                 {
-                    CustomizeTheme dialog = Application.OpenForms.OfType<CustomizeTheme>().FirstOrDefault();
-                    if (dialog == null) return;
-                    driver.Stop();
-                    TreeView list = dialog.listTreeView;
+                    TreeView list = ((CustomizeTheme)dialog).listTreeView;
                     list.SelectedNode = list.Nodes[1];
                     ((Button)TestArea.Field(dialog, "upDutton")).PerformClick();
                     dialog.DialogResult = DialogResult.OK;
-                };
-                driver.Start();
+                });
 
                 area.Container.Shell.ContextBuilder.Edit("Default");
 
@@ -86,17 +81,13 @@ namespace SageUIWorkingArea.Tests
                 ShellTests.WritePage(area, "Empresa|CompanyInfoGadget|CompanyCard", "Largo|CompanyInfoGadget|Wide");
                 area.Run("Default");
                 bool selected = false;
-                Timer driver = new Timer { Interval = 100 };
-                driver.Tick += delegate
+                TestArea.WhenOpen("CustomizeTheme", dialog =>
                 {
-                    CustomizeTheme dialog = Application.OpenForms.OfType<CustomizeTheme>().FirstOrDefault();
-                    if (dialog == null) return;
-                    driver.Stop();
-                    dialog.listTreeView.SelectedNode = dialog.listTreeView.Nodes[1];
+                    TreeView list = ((CustomizeTheme)dialog).listTreeView;
+                    list.SelectedNode = list.Nodes[1];
                     selected = dialog.Visible;
                     dialog.DialogResult = DialogResult.Cancel;
-                };
-                driver.Start();
+                });
 
                 area.Container.Shell.ContextBuilder.Edit("Default");
 
@@ -115,32 +106,24 @@ namespace SageUIWorkingArea.Tests
                 area.Run("Default");
                 string label = null;
                 bool okAfterBack = true;
-                Timer add = new Timer { Interval = 100 }, driver = new Timer { Interval = 100 };
-                add.Tick += delegate
+                TestArea.WhenOpen("CustomizeTheme", dialog =>
                 {
-                    AvailablePanels panels = Application.OpenForms.OfType<AvailablePanels>().FirstOrDefault();
-                    if (panels == null) return;
-                    add.Stop();
-                    TreeNode indicators = panels.listTreeView.Nodes["Indicadores"];
-                    panels.listTreeView.SelectedNode = indicators.Nodes["CustomerBalances"];
-                    ((Button)TestArea.Field(panels, "nextButton")).PerformClick();
-                    label = ((Control)TestArea.Field(panels, "parametersPanel")).Controls.OfType<Label>().Single().Text;
-                    panels.ValidateChildren();
-                    ((Button)TestArea.Field(panels, "previousButton")).PerformClick();
-                    panels.listTreeView.SelectedNode = indicators.Nodes["MonthlySales"];
-                    okAfterBack = ((Button)TestArea.Field(panels, "OkButton")).Enabled;
-                    panels.DialogResult = DialogResult.Cancel;
-                };
-                driver.Tick += delegate
-                {
-                    CustomizeTheme dialog = Application.OpenForms.OfType<CustomizeTheme>().FirstOrDefault();
-                    if (dialog == null) return;
-                    driver.Stop();
-                    add.Start();
+                    TestArea.WhenOpen("AvailablePanels", form =>
+                    {
+                        AvailablePanels panels = (AvailablePanels)form;
+                        TreeNode indicators = panels.listTreeView.Nodes["Indicadores"];
+                        panels.listTreeView.SelectedNode = indicators.Nodes["CustomerBalances"];
+                        ((Button)TestArea.Field(panels, "nextButton")).PerformClick();
+                        label = ((Control)TestArea.Field(panels, "parametersPanel")).Controls.OfType<Label>().Single().Text;
+                        panels.ValidateChildren();
+                        ((Button)TestArea.Field(panels, "previousButton")).PerformClick();
+                        panels.listTreeView.SelectedNode = indicators.Nodes["MonthlySales"];
+                        okAfterBack = ((Button)TestArea.Field(panels, "OkButton")).Enabled;
+                        panels.DialogResult = DialogResult.Cancel;
+                    });
                     ((Button)TestArea.Field(dialog, "addButton")).PerformClick();
                     dialog.DialogResult = DialogResult.Cancel;
-                };
-                driver.Start();
+                });
 
                 area.Container.Shell.ContextBuilder.Edit("Default");
 
@@ -159,37 +142,24 @@ namespace SageUIWorkingArea.Tests
                 area.Run("Default");
                 bool warned = false, stayed = false;
                 XmlNode panel = null;
-                Timer warning = new Timer { Interval = 100 }, properties = new Timer { Interval = 100 }, driver = new Timer { Interval = 100 };
-                warning.Tick += delegate
+                TestArea.WhenOpen("CustomizeTheme", dialog =>
                 {
-                    Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name.Contains("MessageBox"));
-                    if (box == null) return;
-                    warning.Stop();
-                    warned = true;
-                    box.DialogResult = DialogResult.OK;
-                };
-                properties.Tick += delegate
-                {
-                    PanelProperties dialog = Application.OpenForms.OfType<PanelProperties>().FirstOrDefault();
-                    if (dialog == null) return;
-                    properties.Stop();
-                    warning.Start();
-                    ((Control)TestArea.Field(dialog, "parametersPanel")).Controls.OfType<TextBox>().Single().Text = "12a";
-                    ((Button)TestArea.Field(dialog, "OkButton")).PerformClick();
-                    stayed = dialog.Visible;
-                    dialog.DialogResult = DialogResult.Cancel;
-                };
-                driver.Tick += delegate
-                {
-                    CustomizeTheme dialog = Application.OpenForms.OfType<CustomizeTheme>().FirstOrDefault();
-                    if (dialog == null) return;
-                    driver.Stop();
-                    properties.Start();
+                    TestArea.WhenOpen("PanelProperties", properties =>
+                    {
+                        TestArea.WhenOpen("MessageBox", box =>
+                        {
+                            warned = true;
+                            box.DialogResult = DialogResult.OK;
+                        });
+                        ((Control)TestArea.Field(properties, "parametersPanel")).Controls.OfType<TextBox>().Single().Text = "12a";
+                        ((Button)TestArea.Field(properties, "OkButton")).PerformClick();
+                        stayed = properties.Visible;
+                        properties.DialogResult = DialogResult.Cancel;
+                    });
                     ((Button)TestArea.Field(dialog, "propertiesButton")).PerformClick();
-                    panel = dialog._Panels.Values.Single();
+                    panel = ((CustomizeTheme)dialog)._Panels.Values.Single();
                     dialog.DialogResult = DialogResult.Cancel;
-                };
-                driver.Start();
+                });
 
                 area.Container.Shell.ContextBuilder.Edit("Default");
 

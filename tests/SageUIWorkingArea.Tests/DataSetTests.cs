@@ -37,16 +37,11 @@ namespace SageUIWorkingArea.Tests
         /// </summary>
         private static void Filter(TestArea area, string name, string value)
         {
-            Timer answer = new Timer { Interval = 100 };
-            answer.Tick += delegate
+            TestArea.WhenOpen("DataSetFilter", filter =>
             {
-                Form filter = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DataSetFilter");
-                if (filter == null) return;
-                answer.Stop();
                 filter.Controls.OfType<TextBox>().Single().Text = value;
                 filter.DialogResult = DialogResult.OK;
-            };
-            answer.Start();
+            });
             object button = TestArea.Field(Panel(area, name).Frame, "DoFilter");
             button.GetType().GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(button, new object[] { EventArgs.Empty });
         }

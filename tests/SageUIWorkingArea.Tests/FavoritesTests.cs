@@ -34,15 +34,7 @@ namespace SageUIWorkingArea.Tests
         /// </summary>
         private static void Option(TestArea area, string action, DialogResult answer = DialogResult.None)
         {
-            Timer reply = new Timer { Interval = 100 };
-            reply.Tick += delegate
-            {
-                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name.Contains("MessageBox"));
-                if (box == null) return;
-                reply.Stop();
-                box.DialogResult = answer;
-            };
-            if (answer != DialogResult.None) reply.Start();
+            if (answer != DialogResult.None) TestArea.WhenOpen("MessageBox", box => box.DialogResult = answer);
             ContextMenuStrip menu = (ContextMenuStrip)TestArea.Field(area.Shell._Page.Workspace.GetPanel("Favoritos").Frame, "contextMenuStrip");
             Raise(menu, "OnItemClicked", new ToolStripItemClickedEventArgs(menu.Items.Cast<ToolStripItem>().Single(i => (string)i.Tag == action)));
             TestArea.Pump(100);

@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -94,6 +95,23 @@ namespace SageUIWorkingArea.Tests
             while (!condition() && DateTime.Now < end)
                 Pump(20);
             return condition();
+        }
+
+        /// <summary>
+        /// Once a form whose type name contains the name is open, answers it with the action. The
+        /// timer also ticks inside the modal loops of dialogs opened before it fires.
+        /// </summary>
+        public static void WhenOpen(string typeName, Action<Form> answer)
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += delegate
+            {
+                Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name.Contains(typeName));
+                if (form == null) return;
+                timer.Stop();
+                answer(form);
+            };
+            timer.Start();
         }
 
         public void Edit(string file, string from, string to)
