@@ -20,7 +20,6 @@ namespace DashboardDataAdapter
         /// </summary>
         public DataSet GetData(string DataName, string Info, string Params)
         {            
-            string strConnectionString = Info;
             System.Data.OleDb.OleDbConnection cnx = null;
             System.Data.DataSet rstData = new System.Data.DataSet();
             DataTable DTable = null;
@@ -34,7 +33,7 @@ namespace DashboardDataAdapter
                 consulta = GetConsulta(DataName, Params);
 
                 // The connection is opened here and closed in the finally block on every path.
-                cnx = new System.Data.OleDb.OleDbConnection(strConnectionString);
+                cnx = new System.Data.OleDb.OleDbConnection(Info);
                 cnx.Open();
 
                 System.Data.OleDb.OleDbCommand oleDbCommand1 = new System.Data.OleDb.OleDbCommand(consulta);
@@ -1420,9 +1419,7 @@ namespace DashboardDataAdapter
                 case "ResumenFacturacion":
                 case "ResumenFacturacionTickets":
                     DataSet rstData = new System.Data.DataSet();
-                    DataTable DTable = null;
-
-                    DTable = new DataTable();
+                    DataTable DTable = new DataTable();
                     DTable.Columns.Add("AGNO", typeof(System.Int16));
                     DTable.Columns.Add("MES", typeof(System.Int16));
                     DTable.Columns.Add("MESLETRA", typeof(System.String));
@@ -1431,9 +1428,7 @@ namespace DashboardDataAdapter
                     rstData.Tables.Add(DTable);
 
                     DataSet rstData2 = new System.Data.DataSet();
-                    DataTable DTable2 = null;
-                    
-                    DTable2 = new DataTable();
+                    DataTable DTable2 = new DataTable();
                     DTable2.Columns.Add("AGNO", typeof(System.Int16));
                     DTable2.Columns.Add("MES", typeof(System.Int16));
                     DTable2.Columns.Add("MESLETRA", typeof(System.String));
@@ -1441,7 +1436,7 @@ namespace DashboardDataAdapter
 
                     rstData2.Tables.Add(DTable2);
 
-                    bool SIGUIENTE_ANNO=false;
+                    bool ENCONTRADO=false;
                     // Here Params is split on '#' only, so PARAMS[1] is the second '#' field of
                     // the whole string. This is the number of months to look back.
                     string[] PARAMS= Params.Split('#');
@@ -1456,7 +1451,7 @@ namespace DashboardDataAdapter
                     int Max_row = ds.Tables[0].Rows.Count;
 
                     string AGNO = "", MES = "", TOTAL = "", MESLETRA = "";
-                    int DIAS = System.DateTime.Today.Month;
+                    int NUM_MES = System.DateTime.Today.Month;
                     int ANNO = System.DateTime.Today.Year;
                     int MesUltimoValor, AgnoUltimoValor;
 
@@ -1469,27 +1464,26 @@ namespace DashboardDataAdapter
                     }
                     else
                     {
-                        MesUltimoValor = DIAS;
+                        MesUltimoValor = NUM_MES;
                         AgnoUltimoValor = ANNO;
                     }
                         
 
-                   string STR_MESLETRA=string.Empty;
                    // The forward pass starts at the month after the current one, because the
                    // backward pass already covers the current month.
-                   DIAS++;
+                   NUM_MES++;
                     //Mientras el valor del año sea menor o igual al año del último valor
                     while (ANNO <= AgnoUltimoValor)
                     {
                         //Busca si el mes y el año tiene algun valor
-                        for (int indice_str = 0; indice_str < Max_row && (SIGUIENTE_ANNO == false); indice_str++)
+                        for (int indice_str = 0; indice_str < Max_row && (ENCONTRADO == false); indice_str++)
                         {
                             // Matching is done on the string forms, so the database year must
                             // print as four digits and the month without a leading zero, as
                             // MONTH() returns.
-                            if ((DIAS.ToString() == ds.Tables[0].Rows[indice_str][1].ToString()) && (ANNO.ToString() == ds.Tables[0].Rows[indice_str][0].ToString()))
+                            if ((NUM_MES.ToString() == ds.Tables[0].Rows[indice_str][1].ToString()) && (ANNO.ToString() == ds.Tables[0].Rows[indice_str][0].ToString()))
                             {
-                                SIGUIENTE_ANNO = true;
+                                ENCONTRADO = true;
                                 AGNO = ds.Tables[0].Rows[indice_str][0].ToString();
                                 MES = ds.Tables[0].Rows[indice_str][1].ToString();
                                 MESLETRA = ds.Tables[0].Rows[indice_str][2].ToString();
@@ -1501,17 +1495,16 @@ namespace DashboardDataAdapter
                         dRow = rstData2.Tables[0].NewRow();
 
                         //Si el mes y el año es nulo pone el mes y el año , y total a 0
-                        if (SIGUIENTE_ANNO == false)
+                        if (ENCONTRADO == false)
                         {
                             dRow.BeginEdit();
                             dRow[0] = ANNO.ToString();
-                            dRow[1] = DIAS.ToString();
-                            STR_MESLETRA = ObtenerMes(DIAS);
+                            dRow[1] = NUM_MES.ToString();
                             // The label is the three-letter month plus the last two digits of the
                             // year, matching MESLETRA from the SQL. For example month 3 of a
                             // four-digit year ending in 24 gives "Mar24". Substring(2, 2) needs a
                             // four-digit year.
-                            dRow[2] = STR_MESLETRA + ANNO.ToString().Substring(2, 2);
+                            dRow[2] = ObtenerMes(NUM_MES) + ANNO.ToString().Substring(2, 2);
                             dRow[3] = 0;
                             dRow.EndEdit();
 
@@ -1535,19 +1528,19 @@ namespace DashboardDataAdapter
 
                         // The month wraps from 12 to 1 and the year advances. The loop ends once
                         // the year passes the year of the last data row.
-                        DIAS++;
-                        if (DIAS > 12)
+                        NUM_MES++;
+                        if (NUM_MES > 12)
                         {
-                            DIAS = 1;
+                            NUM_MES = 1;
                             ANNO++;
                         }
-                        SIGUIENTE_ANNO = false;
+                        ENCONTRADO = false;
                     }
 
 
                     // Second pass: walk backwards from the current month, one row per month, for
                     // MESES_ATRAS + 1 months in total.
-                    DIAS = System.DateTime.Today.Month;
+                    NUM_MES = System.DateTime.Today.Month;
                     ANNO = System.DateTime.Today.Year;
                     MESES_ATRAS = Convert.ToInt16(PARAMS[1]);
                     ANOS_ATRAS = MESES_ATRAS / 12;
@@ -1555,7 +1548,7 @@ namespace DashboardDataAdapter
                     bool PRIMER_ANO = true;
 
                     //Recorremos los años necesarios
-                    if (MESES_ATRAS % 12 >= DIAS)
+                    if (MESES_ATRAS % 12 >= NUM_MES)
                         ANOS_ATRAS++;
 
                     // When the months left over after the whole years reach into an earlier calendar
@@ -1568,23 +1561,23 @@ namespace DashboardDataAdapter
                     {
                         //Dependiendo del año empezar por 12 o por el actual
                         if (PRIMER_ANO == false)
-                            DIAS = 12;
+                            NUM_MES = 12;
                         else
-                            DIAS = System.DateTime.Today.Month;
+                            NUM_MES = System.DateTime.Today.Month;
 
                         //Recorre los meses necesarios
-                        while (DIAS > 0 && MESES_ATRAS >= 0)
+                        while (NUM_MES > 0 && MESES_ATRAS >= 0)
                         {
                             //Busca si el mes y el año tiene algun valor
-                            for (int indice_str = Max_row; indice_str > 0 && (SIGUIENTE_ANNO == false); indice_str--)
+                            for (int indice_str = Max_row; indice_str > 0 && (ENCONTRADO == false); indice_str--)
                             {
 
                                 // The search runs from the last row upward and stops at the first
                                 // match. The first year starts at today's month; later years start
                                 // at 12.
-                                if ((DIAS.ToString() == ds.Tables[0].Rows[indice_str - 1][1].ToString()) && ANNO.ToString() == ds.Tables[0].Rows[indice_str - 1][0].ToString())
+                                if ((NUM_MES.ToString() == ds.Tables[0].Rows[indice_str - 1][1].ToString()) && ANNO.ToString() == ds.Tables[0].Rows[indice_str - 1][0].ToString())
                                 {
-                                    SIGUIENTE_ANNO = true;
+                                    ENCONTRADO = true;
                                     AGNO = ds.Tables[0].Rows[indice_str - 1][0].ToString();
                                     MES = ds.Tables[0].Rows[indice_str - 1][1].ToString();
                                     MESLETRA = ds.Tables[0].Rows[indice_str - 1][2].ToString();
@@ -1593,16 +1586,15 @@ namespace DashboardDataAdapter
                             }
 
                             //Si el mes y el año es nulo pone el mes y el año , y total a 0
-                            if (SIGUIENTE_ANNO == false)
+                            if (ENCONTRADO == false)
                             {
                                 DataRow dRow;
                                 dRow = rstData.Tables[0].NewRow();
 
                                 dRow.BeginEdit();
                                 dRow[0] = ANNO.ToString();
-                                dRow[1] = DIAS.ToString();
-                                STR_MESLETRA = ObtenerMes(DIAS);
-                                dRow[2] = STR_MESLETRA + ANNO.ToString().Substring(2, 2);
+                                dRow[1] = NUM_MES.ToString();
+                                dRow[2] = ObtenerMes(NUM_MES) + ANNO.ToString().Substring(2, 2);
                                 dRow[3] = 0;
                                 dRow.EndEdit();
 
@@ -1633,8 +1625,8 @@ namespace DashboardDataAdapter
                             // MESES_ATRAS counts down one per emitted month, and the inner loop
                             // stops after it goes below zero. This is why one more row is produced
                             // than the parameter value.
-                            DIAS--;
-                            SIGUIENTE_ANNO = false;
+                            NUM_MES--;
+                            ENCONTRADO = false;
                             MESES_ATRAS--;
                         }
                         PRIMER_ANO = false;
