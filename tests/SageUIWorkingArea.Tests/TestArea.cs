@@ -38,11 +38,11 @@ namespace SageUIWorkingArea.Tests
 
         public TestArea()
         {
-            string shipped = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "..", "002_SageUIWorkingArea", "WorkingArea"));
+            string shipped = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "..", "SageUIWorkingArea", "WorkingArea"));
             Host.Program.Copy(shipped, Path.Combine(Folder, "files"));
             File.WriteAllText(Path.Combine(Folder, "Host.settings.xml"),
                 File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Host.settings.xml"))
-                    .Replace("../../../../../002_SageUIWorkingArea/WorkingArea", "files"));
+                    .Replace("../../../../../SageUIWorkingArea/WorkingArea", "files"));
         }
 
         public string WorkingAreaFile(string name)
