@@ -26,8 +26,8 @@ namespace Sage.UI.WorkingArea
         /// Preview cell size in pixels: a panel W cells wide and H cells high is W*150+(W-1)*3 by
         /// H*50+(H-1)*3, so 2x1 is 303x50.
         /// </summary>
-        private const int PanelWith = 150;
-        private const int PanelHeigh = 50;
+        private const int PanelWidth = 150;
+        private const int PanelHeight = 50;
         private const int PanelMargin = 3;
 
         // The private ContextBuilder object that represents the context for the component
@@ -432,10 +432,10 @@ namespace Sage.UI.WorkingArea
                     FitPanel(preferredWidth, preferredHeight, position.Y, position.X);
                     // Grid positions are 1-based. Example: column 2, row 3 gives left = 3 + 1*153
                     // = 156 and top = 3 + 2*53 = 109.
-                    left = PanelMargin + (position.X - 1) * (PanelWith + PanelMargin);
-                    top = PanelMargin + (position.Y - 1) * (PanelHeigh + PanelMargin);
-                    width = preferredWidth * PanelWith + (preferredWidth - 1) * PanelMargin;
-                    height = preferredHeight * PanelHeigh + (preferredHeight - 1) * PanelMargin;
+                    left = PanelMargin + (position.X - 1) * (PanelWidth + PanelMargin);
+                    top = PanelMargin + (position.Y - 1) * (PanelHeight + PanelMargin);
+                    width = preferredWidth * PanelWidth + (preferredWidth - 1) * PanelMargin;
+                    height = preferredHeight * PanelHeight + (preferredHeight - 1) * PanelMargin;
 
                     lastPanel.Location = new Point(left, top);
                     lastPanel.Size = new Size(width, height);

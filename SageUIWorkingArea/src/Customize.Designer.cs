@@ -22,7 +22,7 @@ namespace Sage.UI.WorkingArea
     private ListView listView1;
     private Panel panel1;
     private Button propertiesButton;
-    private Button upDutton;
+    private Button upButton;
     private Button downButton;
     private Button delButton;
     private Button addButton;
@@ -62,7 +62,7 @@ namespace Sage.UI.WorkingArea
       this.listView1 = new ListView();
       this.panel1 = new Panel();
       this.propertiesButton = new Button();
-      this.upDutton = new Button();
+      this.upButton = new Button();
       this.downButton = new Button();
       this.delButton = new Button();
       this.addButton = new Button();
@@ -162,7 +162,7 @@ namespace Sage.UI.WorkingArea
       // panel1
       // 
       this.panel1.Controls.Add(this.propertiesButton);
-      this.panel1.Controls.Add(this.upDutton);
+      this.panel1.Controls.Add(this.upButton);
       this.panel1.Controls.Add(this.downButton);
       this.panel1.Controls.Add(this.delButton);
       this.panel1.Controls.Add(this.addButton);
@@ -182,15 +182,15 @@ namespace Sage.UI.WorkingArea
       this.propertiesButton.Text = "Propiedades";
       this.propertiesButton.UseVisualStyleBackColor = true;
       // 
-      // upDutton
+      // upButton
       // 
-      this.upDutton.Font = new Font("Tahoma", 8.25F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
-      this.upDutton.Location = new Point(11, 9);
-      this.upDutton.Name = "upDutton";
-      this.upDutton.Size = new Size(77, 26);
-      this.upDutton.TabIndex = 6;
-      this.upDutton.Text = "Subir";
-      this.upDutton.UseVisualStyleBackColor = true;
+      this.upButton.Font = new Font("Tahoma", 8.25F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+      this.upButton.Location = new Point(11, 9);
+      this.upButton.Name = "upButton";
+      this.upButton.Size = new Size(77, 26);
+      this.upButton.TabIndex = 6;
+      this.upButton.Text = "Subir";
+      this.upButton.UseVisualStyleBackColor = true;
       // 
       // downButton
       // 

@@ -24,8 +24,8 @@ namespace Sage.UI.WorkingArea
         /// Size of one grid cell and the gap between cells, in pixels; PreviewPage turns cell
         /// positions into pixel rectangles with these.
         /// </summary>
-        private const int PanelWith = 150;
-        private const int PanelHeigh = 50;
+        private const int PanelWidth = 150;
+        private const int PanelHeight = 50;
         private const int PanelMargin = 3;
 
         /// <summary>
@@ -135,10 +135,10 @@ namespace Sage.UI.WorkingArea
                     FitPanel(w, h, p.Y, p.X);
                     // For example, a 2x1 panel at column 1, row 2 is placed at x = 3, y = 3 + 53 =
                     // 56 and gets width 2*150 + 3 = 303 and height 50.
-                    int x = PanelMargin + (p.X - 1) * (PanelWith + PanelMargin);
-                    int y = PanelMargin + (p.Y - 1) * (PanelHeigh + PanelMargin);
-                    int width = w * PanelWith + (w - 1) * PanelMargin;
-                    int height = h * PanelHeigh + (h - 1) * PanelMargin;
+                    int x = PanelMargin + (p.X - 1) * (PanelWidth + PanelMargin);
+                    int y = PanelMargin + (p.Y - 1) * (PanelHeight + PanelMargin);
+                    int width = w * PanelWidth + (w - 1) * PanelMargin;
+                    int height = h * PanelHeight + (h - 1) * PanelMargin;
                     pnl.Location = new Point(x, y);
                     pnl.Size = new Size(width, height);
                     // The name carries the tree index, which SelectPanel and Panel_MouseClick use
@@ -346,7 +346,7 @@ namespace Sage.UI.WorkingArea
 
         #region Up and Down buttons events
 
-        private void upDutton_Click(object sender, System.EventArgs e)
+        private void upButton_Click(object sender, System.EventArgs e)
         {
             if (listTreeView.SelectedNode != null)
             {
@@ -588,7 +588,7 @@ namespace Sage.UI.WorkingArea
             this.addButton = new System.Windows.Forms.Button();
             this.delButton = new System.Windows.Forms.Button();
             this.downButton = new System.Windows.Forms.Button();
-            this.upDutton = new System.Windows.Forms.Button();
+            this.upButton = new System.Windows.Forms.Button();
             this.buttonsPanel = new System.Windows.Forms.Panel();
             this.cancelButton = new System.Windows.Forms.Button();
             this.okButton = new System.Windows.Forms.Button();
@@ -666,16 +666,16 @@ namespace Sage.UI.WorkingArea
             this.downButton.UseVisualStyleBackColor = true;
             this.downButton.Click += new System.EventHandler(this.downButton_Click);
             // 
-            // upDutton
+            // upButton
             // 
-            this.upDutton.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.upDutton.Location = new System.Drawing.Point(22, 463);
-            this.upDutton.Name = "upDutton";
-            this.upDutton.Size = new System.Drawing.Size(77, 26);
-            this.upDutton.TabIndex = 1;
-            this.upDutton.Text = "&Subir";
-            this.upDutton.UseVisualStyleBackColor = true;
-            this.upDutton.Click += new System.EventHandler(this.upDutton_Click);
+            this.upButton.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.upButton.Location = new System.Drawing.Point(22, 463);
+            this.upButton.Name = "upButton";
+            this.upButton.Size = new System.Drawing.Size(77, 26);
+            this.upButton.TabIndex = 1;
+            this.upButton.Text = "&Subir";
+            this.upButton.UseVisualStyleBackColor = true;
+            this.upButton.Click += new System.EventHandler(this.upButton_Click);
             // 
             // buttonsPanel
             // 
@@ -829,7 +829,7 @@ namespace Sage.UI.WorkingArea
             this.Controls.Add(this.groupBox);
             this.Controls.Add(this.propertiesButton);
             this.Controls.Add(this.buttonsPanel);
-            this.Controls.Add(this.upDutton);
+            this.Controls.Add(this.upButton);
             this.Controls.Add(this.downButton);
             this.Controls.Add(this.delButton);
             this.Controls.Add(this.addButton);
@@ -863,7 +863,7 @@ namespace Sage.UI.WorkingArea
         private Button addButton;
         private Button delButton;
         private Button downButton;
-        private Button upDutton;
+        private Button upButton;
         private Panel buttonsPanel;
         private Button cancelButton;
         private Button okButton;

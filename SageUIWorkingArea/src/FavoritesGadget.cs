@@ -150,7 +150,7 @@ namespace Sage.UI.WorkingArea
         #region Events
 
         [NonSerialized]
-        private OnStartBackgroundLoad OnStarBackgroundLoadEvent;
+        private OnStartBackgroundLoad OnStartBackgroundLoadEvent;
         public override event OnStartBackgroundLoad StartBackgroundLoad
         {
             // Synchronized accessors lock on the gadget instance, so handlers added or removed
@@ -158,18 +158,18 @@ namespace Sage.UI.WorkingArea
             [MethodImpl(MethodImplOptions.Synchronized)]
             add
             {
-                OnStarBackgroundLoadEvent += value;
+                OnStartBackgroundLoadEvent += value;
             }
             [MethodImpl(MethodImplOptions.Synchronized)]
             remove
             {
-                OnStarBackgroundLoadEvent -= value;
+                OnStartBackgroundLoadEvent -= value;
             }
         }
 
         private void OnStartBackgroundLoad()
         {
-            OnStarBackgroundLoadEvent(_Panel);
+            OnStartBackgroundLoadEvent(_Panel);
         }
 
         [NonSerialized]

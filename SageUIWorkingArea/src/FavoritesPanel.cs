@@ -94,9 +94,9 @@ namespace Sage.UI.WorkingArea
             _Container.ImageSize(width, height);
         }
 
-        public void ViewStyle(String viewSyle)
+        public void ViewStyle(String viewStyle)
         {
-            _Container.ViewStyle(viewSyle);
+            _Container.ViewStyle(viewStyle);
         }
 
         public void AddFavorite(FavoritesItem favorite)

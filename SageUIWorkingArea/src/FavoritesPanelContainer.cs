@@ -81,7 +81,7 @@ namespace Sage.UI.WorkingArea
 
         #endregion
 
-        #region contructor
+        #region constructor
         /// <summary>
         /// InitializeComponent must run first because it creates the list view. The large list then
         /// gets 32x32 images with the 255,0,255 colour as its transparent key, and label editing is
@@ -112,9 +112,9 @@ namespace Sage.UI.WorkingArea
         /// Any value other than "small", compared case-insensitively, selects the large view; false
         /// is passed so the layout file is not rewritten.
         /// </summary>
-        public void ViewStyle(string viewSyle)
+        public void ViewStyle(string viewStyle)
         {
-            if (viewSyle.ToLower() == "small") 
+            if (viewStyle.ToLower() == "small") 
                     SetSmallIconView(false);
             else    SetLargeIconView(false);
         }

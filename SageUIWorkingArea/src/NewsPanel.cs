@@ -14,7 +14,7 @@ namespace Sage.UI.WorkingArea
 {
     internal class NewsPanel: GenericPanel
     {
-        #region PANEL CONTRUCTORS
+        #region PANEL CONSTRUCTORS
         public NewsPanel(NewsGadget gadget)
         {
             Initialize();

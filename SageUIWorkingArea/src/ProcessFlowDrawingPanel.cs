@@ -445,9 +445,9 @@ namespace Sage.UI.WorkingArea
                 branchesNodes = node.SelectNodes("SequenceBranch");
                 if (node.SelectNodes(".//SequenceFork").Count > 0)
                 {
-                    foreach (XmlNode brancheNode in branchesNodes)
+                    foreach (XmlNode branchNode in branchesNodes)
                     {
-                        height += CalculateBranchHeight(brancheNode);
+                        height += CalculateBranchHeight(branchNode);
                     }
                 }
                 else

@@ -13,7 +13,7 @@ namespace Sage.UI.WorkingArea
 {
     internal class WebPanel: GenericPanel
     {
-        #region PANEL CONTRUCTORS
+        #region PANEL CONSTRUCTORS
         public WebPanel(WebGadget gadget)
         {
             Initialize();

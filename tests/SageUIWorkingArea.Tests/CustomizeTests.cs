@@ -60,7 +60,7 @@ namespace SageUIWorkingArea.Tests
                 {
                     TreeView list = ((CustomizeTheme)dialog).listTreeView;
                     list.SelectedNode = list.Nodes[1];
-                    ((Button)TestArea.Field(dialog, "upDutton")).PerformClick();
+                    ((Button)TestArea.Field(dialog, "upButton")).PerformClick();
                     dialog.DialogResult = DialogResult.OK;
                 });
 
