@@ -168,9 +168,7 @@ namespace Sage.UI.WorkingArea
                     DateTime nextUpdate = _LastUpdate.Add(_UpdateFrequency);
                     // Example: last update 09:00 with a 2-hour frequency, read at 10:15, gives +45
                     // minutes; read at 11:30 it gives -30 minutes, meaning overdue.
-                    TimeSpan rawNextUdate = nextUpdate - DateTime.Now;
-
-                    return rawNextUdate;
+                    return nextUpdate - DateTime.Now;
                 }
             }
         }

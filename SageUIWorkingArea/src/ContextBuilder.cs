@@ -30,7 +30,7 @@ namespace Sage.UI.WorkingArea
         internal WorkingAreaShell _Shell;
         #endregion
 
-        #region contructor
+        #region constructor
 
         /// <summary>
         /// Init Shell Context Builder
@@ -293,7 +293,6 @@ namespace Sage.UI.WorkingArea
                     customize.WorkingArea = theme;
 
                     string f, g;
-                    XmlNode xmlCat;
                     string imageFile;
                     XmlNode xmlOrg;
 
@@ -425,8 +424,6 @@ namespace Sage.UI.WorkingArea
 
                 if (xmlPage != null)
                 {
-                    System.Windows.Forms.TreeNode tn;
-
                     Customize customize = new Customize(this);
 
                     foreach (XmlNode node in xmlPage.SelectNodes("WorkingArea"))

@@ -740,8 +740,7 @@ namespace Sage.UI.WorkingArea
             // image.
             if (Spin == null)
             {
-                Assembly ass = Assembly.GetExecutingAssembly();
-                Stream s = ass.GetManifestResourceStream("Sage.UI.WorkingArea.Spin.gif");
+                Stream s = Assembly.GetExecutingAssembly().GetManifestResourceStream("Sage.UI.WorkingArea.Spin.gif");
                 Spin = Image.FromStream(s);
             }
 

@@ -96,15 +96,12 @@ namespace Sage.UI.WorkingArea
                 LoadingCompleted();
         }
 
-        private string uurl;
-        private string statusC;
         private void WebBrowser_NavigateError(object sender, WebBrowserNavigateErrorEventArgs e)
         {
             if (NavigateError != null)
             {
                 e.Cancel = true;
-                statusC = e.StatusCode.ToString();
-                NavigateError(statusC);
+                NavigateError(e.StatusCode.ToString());
             }
             
         }

@@ -262,7 +262,6 @@ namespace Sage.UI.WorkingArea
 
                 TextReader sr = new StreamReader(sPath);
 
-                string sHtml = "";
                 string sLine;
                 while ((sLine = sr.ReadLine()) != null)
                 {
@@ -293,7 +292,7 @@ namespace Sage.UI.WorkingArea
 
                 _Container.LoadNonClientContent(sStandardArea);
             }
-            catch (Exception exc)
+            catch (Exception)
             {
                 _Container.LoadNonClientContent("");
             }
@@ -932,12 +931,12 @@ namespace Sage.UI.WorkingArea
             myGraphics);
             System.Drawing.Graphics memoryGraphic =
             System.Drawing.Graphics.FromImage(myImage);
-            IntPtr webViewPinter = myGraphics.GetHdc();
+            IntPtr webViewPointer = myGraphics.GetHdc();
             IntPtr memoryGraphicPointer = memoryGraphic.GetHdc();
             BitBlt(memoryGraphicPointer, 0, 0,
-            PanelContainer.ClientRectangle.Width, PanelContainer.ClientRectangle.Height, webViewPinter, 0, 0,
+            PanelContainer.ClientRectangle.Width, PanelContainer.ClientRectangle.Height, webViewPointer, 0, 0,
             0x00CC0020);
-            myGraphics.ReleaseHdc(webViewPinter);
+            myGraphics.ReleaseHdc(webViewPointer);
             memoryGraphic.ReleaseHdc(memoryGraphicPointer);
             string TmpFileName = Path.GetTempFileName();
             myImage.Save(TmpFileName,
